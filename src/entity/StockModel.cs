@@ -17,4 +17,8 @@ namespace LORVILIA.Code.entity
 
         public Type type { get; set; }
     }
+
+    public enum SortType { }
+
+    public enum DataType1 { }
 }

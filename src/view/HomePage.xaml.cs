@@ -13,8 +13,6 @@ using LORVILIA.Code.entity;
 using LORVILIA.Code.controls.menu;
 using LORVILIA.Code.service;
 using LORVILIA.Code.service.info;
-using LORVILIA.Code.entity.info;
-using LORVILIA.Code.controls.infoCtrl;
 using Microsoft.Phone.Shell;
 using System.Threading;
 

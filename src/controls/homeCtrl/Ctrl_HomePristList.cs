@@ -157,7 +157,7 @@ namespace LORVILIA.Code.controls.homeCtrl
                             m_ListButtons1.Add(btn);
 
                             TextBlock txt1 = new TextBlock();
-                            txt1.Text = stockArray.dataList[i].data[1];
+                            txt1.Text = stockArray.dataList[i].data[2];
                             txt1.FontSize = m_FontSize;
                             listText1.Add(txt1);
                             break;                            

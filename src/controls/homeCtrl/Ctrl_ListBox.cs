@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LORVILIA.Code.entity;
 using System.Windows.Controls;
-using LORVILIA.Code.user;
 using System.Windows;
 using LORVILIA.Code.config;
 using Microsoft.Phone.Controls;

@@ -5,11 +5,8 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using LORVILIA.Code.entity;
 using System.Windows.Media.Animation;
-using LORVILIA.Code.controls.stockDetailCtrl;
-using LORVILIA.Code.version_Independent_interface;
 using LORVILIA.Code.util;
 using System.Windows.Markup;
-using LORVILIA.Code.controls.chartCtrl;
 
 namespace LORVILIA.Code.controls.manageCtrl
 {

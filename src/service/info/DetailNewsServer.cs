@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using LORVILIA.Code.entity;
 using LORVILIA.Code.config;
 using LORVILIA.Code.util;
-using LORVILIA.Code.tcp;
 
 namespace LORVILIA.Code.service.info
 {

@@ -3,7 +3,6 @@ using System.Xml;
 
 using LORVILIA.Code.controls;
 
-using LORVILIA.Code.about;
 using LORVILIA.Code.entity;
 using LORVILIA.Code.util;
 using System.Windows.Controls;

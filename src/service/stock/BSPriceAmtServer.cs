@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.Collections.Generic;
 
-using LORVILIA.Code.about;
 
 using LORVILIA.Code.util;
 using LORVILIA.Code.entity;

@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using LORVILIA.Code.service.stock;
 using LORVILIA.Code.config;
-using LORVILIA.Code.tcp;
 using LORVILIA.Code.entity;
 
 namespace LORVILIA.Code.service.stock

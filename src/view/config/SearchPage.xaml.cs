@@ -16,13 +16,10 @@ using LORVILIA.Code.config;
 using LORVILIA.Code.controls.homeCtrl;
 using LORVILIA.Code.controls.menu;
 using LORVILIA.Code.entity;
-using LORVILIA.Code.http;
 using LORVILIA.Code.service;
 using LORVILIA.Code.service.info;
 using LORVILIA.Code.service.stock;
-using LORVILIA.Code.ui;
 using LORVILIA.Code.util;
-using LORVILIA.Code.xml.info;
 
 namespace LORVILIA.Code.view.config
 {

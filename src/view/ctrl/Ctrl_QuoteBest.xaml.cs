@@ -9,7 +9,6 @@ using LORVILIA.Code.entity;
 using LORVILIA.Code.view;
 using LORVILIA.Code.util;
 using System.Collections.Generic;
-using LORVILIA.Code.view.other;
 
 namespace LORVILIA.Code.view.ctrl
 {

@@ -10,7 +10,6 @@ using System.Windows.Media.Animation;
 using System.Collections.ObjectModel;
 using LORVILIA.Code.service.info;
 using LORVILIA.Code.entity;
-using LORVILIA.Code.service.kline;
 using LORVILIA.Code.util;
 using LORVILIA.Code.view.info;
 using LORVILIA.Code.config;

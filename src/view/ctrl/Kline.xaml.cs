@@ -13,7 +13,6 @@ using LORVILIA.Code.entity;
 using LORVILIA.Code.util.tools;
 using LORVILIA.Code.service.stock;
 using LORVILIA.Code.config;
-using LORVILIA.Code.view.alert;
 using LORVILIA.Code.util;
 using System.Windows.Media.Imaging;
 using LORVILIA.Code.view.stock;

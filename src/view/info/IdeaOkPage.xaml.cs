@@ -6,7 +6,6 @@ using System.Windows.Navigation;
 using LORVILIA.Code.config;
 using LORVILIA.Code.controls.menu;
 using LORVILIA.Code.entity;
-using LORVILIA.Code.http;
 using LORVILIA.Code.service.info;
 using LORVILIA.Code.util;
 

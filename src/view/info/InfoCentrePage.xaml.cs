@@ -13,7 +13,6 @@ using LORVILIA.Code.config;
 using LORVILIA.Code.entity;
 using LORVILIA.Code.service.info;
 using LORVILIA.Code.util;
-using LORVILIA.Code.controls.rest;
 using LORVILIA.Code.controls.homeCtrl;
 using LORVILIA.Code.controls.menu;
 

@@ -11,7 +11,6 @@ using LORVILIA.Code.entity;
 using System.Windows.Threading;
 using LORVILIA.Code.controls.homeCtrl;
 using System.Windows.Controls.Primitives;
-using LORVILIA.Code.changeSkin.skin;
 using LORVILIA.Code.util;
 using LORVILIA.Code.config;
 using LORVILIA.Code.controls.menu;

@@ -8,7 +8,6 @@ using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using System.IO.IsolatedStorage;
 using LORVILIA.Code.entity;
-using LORVILIA.Code.changeSkin.skin;
 using LORVILIA.Code.controls.homeCtrl;
 using LORVILIA.Code.util;
 using LORVILIA.Code.config;

@@ -7,7 +7,6 @@ using LORVILIA.Code.config;
 using LORVILIA.Code.service.info;
 using LORVILIA.Code.view.Ctrl;
 using LORVILIA.Code.entity;
-using LORVILIA.Code.controls.view;
 using LORVILIA.Code.controls.menu;
 
 namespace LORVILIA.Code.view.info

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Phone.Controls;
 using LORVILIA.Code.config;
-using LORVILIA.Code.version_Independent_interface;
 using LORVILIA.Code.service.stock;
 using LORVILIA.Code.entity;
 using System.Collections.ObjectModel;

@@ -3,7 +3,6 @@ using Microsoft.Phone.Shell;
 using System.Windows;
 using System.Windows.Controls;
 using LORVILIA.Code.controls;
-using LORVILIA.Code.controls.view;
 using LORVILIA.Code.view.Ctrl;
 using LORVILIA.Code.service.stock;
 using LORVILIA.Code.entity;
@@ -12,8 +11,6 @@ using LORVILIA.Code.util;
 using LORVILIA.Code.controls.menu;
 using LORVILIA.Code.service.info;
 using LORVILIA.Code.view.info;
-using LORVILIA.Code.view.menuClass;
-using LORVILIA.Code.view.login;
 
 namespace LORVILIA.Code.view.stock
 {

@@ -339,7 +339,7 @@ namespace LORVILIA.Code.view.stock
         private void LoadMyServer()
         {
             // With a value of 0 or less, the data is loaded once and no thread is started.
-            if (Config.UserConfig.AUTO_REFRESH <= 0)
+            if (UserConfig.AUTO_REFRESH <= 0)
             {
                 RefreshObj();
                 return;
@@ -359,7 +359,7 @@ namespace LORVILIA.Code.view.stock
                 try
                 {
                     RefreshObj();
-                    Thread.Sleep(Config.UserConfig.AUTO_REFRESH * 1000);
+                    Thread.Sleep(UserConfig.AUTO_REFRESH * 1000);
                 }
                 catch { }
             }

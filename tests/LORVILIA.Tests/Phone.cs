@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows;
+using System.Windows.Controls.Primitives;
+using LORVILIA;
+using LORVILIA.Code.config;
+using LORVILIA.Code.util;
+using Microsoft.Phone;
+using Microsoft.Phone.Net.NetworkInformation;
+using Microsoft.Phone.Shell;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LORVILIA.Tests
+{
+    /// <summary>
+    /// One run of the app on the phone stand-in against a QuoteServer on a free port, started the
+    /// way the phone host starts it. Messages are answered by Answer and recorded in Messages.
+    /// </summary>
+    public sealed class Phone : IDisposable
+    {
+        public readonly QuoteServer.Server Server;
+        public App App;
+        public readonly System.Collections.Generic.List<string> Messages = new System.Collections.Generic.List<string>();
+        public MessageBoxResult Answer = MessageBoxResult.OK;
+
+        public Phone(bool start = true, string storage = null)
+        {
+            IsolatedStorageSettings.Root = storage ?? Path.Combine(Path.GetTempPath(), "lorvilia-tests-" + Guid.NewGuid().ToString("N"));
+            IsolatedStorageSettings.Reload();
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Server = new QuoteServer.Server(port).Start();
+            MessageBox.Answer = (text, caption, button) => { lock (Messages) Messages.Add(text); return Answer; };
+            if (start) Start();
+        }
+
+        /// <summary>A fresh start of the app (its statics as a new process has them).</summary>
+        public void Start(bool network = true)
+        {
+            Deployment.Current.Dispatcher.Clear();
+            Popup.CloseAll();
+            Config.HASTOKEN = false;
+            Config.CHECK_AUTOUPGRADE_OK = false;
+            Config.INITSELFSTOCK_OK = false;
+            Config.CHECK_NEWS_COLUMN_OK = false;
+            Config.MYSTOCKLIST = new System.Collections.Generic.List<string>();
+            Config.TOP_BROWSE_STOCK_LIST = new System.Collections.Generic.List<string>();
+            Config.MYSTOCKARRAY = null;
+            Config.SERVER1 = Config.SERVER2 = Config.TOKEN = "";
+            UserConfig.FAVORLIST = new System.Collections.Generic.List<string>();
+            UserConfig.SUBSCRIBELIST = new System.Collections.Generic.List<string>();
+            UserConfig.COLUMNLIST = new System.Collections.Generic.List<string>();
+            Config.TOKEN_URL = Server.TokenUrl;
+            Util.isDebug = false;
+            DeviceNetworkInformation.IsNetworkAvailable = network;
+            IsolatedStorageSettings.Reload();
+            App = new App();
+            PhoneDevice.Frame = App.RootFrame;
+            Deployment.Current.Dispatcher.Run(() => PhoneApplicationService.Current.RaiseLaunching());
+            App.RootFrame.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
+            Deployment.Current.Dispatcher.Pump();
+        }
+
+        public T WaitForPage<T>(int timeout = 20000) where T : class
+        {
+            Assert.True(PhoneDevice.WaitFor(() => PhoneDevice.Page is T || !App.IsRunning, timeout), "page " + typeof(T).Name + " did not open; screen:\n" + PhoneDevice.Describe());
+            Assert.True(App.IsRunning, "the app ended: " + App.EndedBy);
+            return PhoneDevice.Page as T;
+        }
+
+        /// <summary>Pumps until the screen shows the text.</summary>
+        public string WaitForScreen(string text, int timeout = 10000)
+        {
+            PhoneDevice.WaitFor(() => PhoneDevice.Describe().Contains(text), timeout);
+            string screen = PhoneDevice.Describe();
+            Assert.True(screen.Contains(text), "\"" + text + "\" not on the screen:\n" + screen);
+            return screen;
+        }
+
+        public void Tap(string key)
+        {
+            object target = PhoneDevice.Find(key);
+            Assert.True(target != null, "nothing to tap named \"" + key + "\"; screen:\n" + PhoneDevice.Describe());
+            PhoneDevice.Tap(target);
+            Deployment.Current.Dispatcher.Pump();
+        }
+
+        public void Dispose()
+        {
+            if (App != null && App.IsRunning && PhoneDevice.Frame != null) Deployment.Current.Dispatcher.Run(() => PhoneDevice.Frame.Content = null);
+            Deployment.Current.Dispatcher.Clear();
+            Popup.CloseAll();
+            Server.Dispose();
+        }
+    }
+}
