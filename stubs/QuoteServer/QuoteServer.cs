@@ -29,13 +29,15 @@ namespace QuoteServer
         public string[] Parts;
     }
 
-    public class Server : IDisposable
+    public partial class Server : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
         private readonly Dictionary<string, List<string>> watchlists = new Dictionary<string, List<string>>();
         public readonly List<Stock> Stocks;
         public readonly List<News> NewsItems;
         public readonly List<string[]> Columns;
+        public readonly List<string[]> Help;
+        public readonly Dictionary<string, string[]> Texts;
         private readonly string[] defaultWatchlist;
         private Thread thread;
 
@@ -62,6 +64,8 @@ namespace QuoteServer
             }).ToList();
             NewsItems = Rows(Path.Combine(dir, "news.txt")).Select(f => new News { Id = f[0], Type = f[1], Date = f[2], Title = f[3], Parts = f[4].Split('^') }).ToList();
             Columns = Rows(Path.Combine(dir, "columns.txt")).ToList();
+            Help = Rows(Path.Combine(dir, "help.txt")).ToList();
+            Texts = Rows(Path.Combine(dir, "texts.txt")).ToDictionary(f => f[0], f => f);
             defaultWatchlist = Rows(Path.Combine(dir, "watchlist.txt")).Select(f => f[0]).ToArray();
             BaseUrl = "http://127.0.0.1:" + port;
             listener.Prefixes.Add(BaseUrl + "/");
@@ -206,6 +210,8 @@ namespace QuoteServer
                 case "F_WP_DataListPage":
                     return DataList(q, token);
             }
+            string more = More(act, q, token);
+            if (more != null) return more;
             throw new KeyNotFoundException("no such page: " + act);
         }
 
@@ -281,7 +287,7 @@ namespace QuoteServer
             }
             else
             {
-                rows = Stocks.Where(s => s.Lists.Contains(type));
+                rows = DepthRows(type) ?? Stocks.Where(s => s.Lists.Contains(type));
             }
             return Xml("<sortstr>" + Titles + "</sortstr><flag>1</flag>" + string.Concat(rows.Select(Row)));
         }
