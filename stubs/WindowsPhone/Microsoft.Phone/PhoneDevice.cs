@@ -294,6 +294,9 @@ namespace Microsoft.Phone
             System.Reflection.PropertyInfo p = e.GetType().GetProperty("ImageSource");
             object src = p == null ? null : p.GetValue(e, null);
             if (src != null) parts.Add(src.ToString());
+            // Text of other controls (the article's scrollable text block).
+            p = e is TextBlock || e is TextBox ? null : e.GetType().GetProperty("Text");
+            if (p != null) parts.Add("\"" + p.GetValue(e, null) + "\"");
         }
     }
 }
