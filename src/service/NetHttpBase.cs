@@ -25,6 +25,11 @@ namespace LORVILIA.Code.service
                 m_reError = true;
                 m_errorCode = 1;
             }
+            else if (server.IndexOf("://") < 0)
+            {
+                // A server set by hand is stored as ip:port, without the scheme.
+                server = "http://" + server;
+            }
             return server;
 
         }

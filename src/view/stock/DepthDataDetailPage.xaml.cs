@@ -94,7 +94,16 @@ namespace LORVILIA.Code.view.stock
 
             type = Config.DEP_INFO_LIST[1].msg;
             isLive = true;
-            LoadMyServer(type);
+            // As on the other list pages, the refresh thread does the first load when auto
+            // refresh is on.
+            if (UserConfig.AUTO_REFRESH > 0)
+            {
+                new Thread(GetDataThread).Start();
+            }
+            else
+            {
+                LoadMyServer(type);
+            }
         }
 
         public void LoadMyServer(string type)
