@@ -105,6 +105,7 @@ namespace QuoteServer
         private void Handle(HttpListenerContext ctx)
         {
             byte[] body;
+            int status = 200;
             try
             {
                 string act = ctx.Request.Url.AbsolutePath.TrimStart('/');
@@ -112,17 +113,24 @@ namespace QuoteServer
                 lock (Requests) Requests.Add(act + ctx.Request.Url.Query);
                 string token = TokenOf(ctx.Request);
                 body = act == "auth/getToken" ? Encoding.UTF8.GetBytes(Token(ctx.Request)) : Encoding.ASCII.GetBytes(Answer(act, q, token));
-                ctx.Response.StatusCode = 200;
             }
-            catch (KeyNotFoundException ex)
+            catch (Exception ex)
             {
                 body = Encoding.UTF8.GetBytes(ex.Message);
-                ctx.Response.StatusCode = 404;
+                status = ex is KeyNotFoundException ? 404 : 500;
             }
-            ctx.Response.ContentType = "text/html; charset=utf-8";
-            ctx.Response.ContentLength64 = body.Length;
-            ctx.Response.OutputStream.Write(body, 0, body.Length);
-            ctx.Response.Close();
+            try
+            {
+                ctx.Response.StatusCode = status;
+                ctx.Response.ContentType = "text/html; charset=utf-8";
+                ctx.Response.ContentLength64 = body.Length;
+                ctx.Response.OutputStream.Write(body, 0, body.Length);
+                ctx.Response.Close();
+            }
+            catch (Exception)
+            {
+                // The server was stopped while answering, or the caller went away.
+            }
         }
 
         private static Dictionary<string, string> Query(string query)

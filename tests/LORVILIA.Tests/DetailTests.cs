@@ -1,0 +1,91 @@
+using System;
+using System.Linq;
+using System.Windows;
+using LORVILIA.Code.config;
+using LORVILIA.Code.view;
+using LORVILIA.Code.view.stock;
+using Microsoft.Phone;
+using Microsoft.Phone.Controls;
+using Xunit;
+
+namespace LORVILIA.Tests
+{
+    /// <summary>The stock detail page and the watchlist.</summary>
+    public class DetailTests
+    {
+        private static StockDetailPage OpenDetail(Phone phone, string code)
+        {
+            phone.WaitForPage<HomePage>();
+            PhoneDevice.Frame.Navigate(new Uri("/Code/view/stock/StockDetailPage.xaml?id=" + code, UriKind.Relative));
+            return phone.WaitForPage<StockDetailPage>();
+        }
+
+        [Fact]
+        public void TheQuoteTabShowsTheServersQuoteAndTheCodeJoinsTheRecentList()
+        {
+            using (Phone phone = new Phone())
+            {
+                OpenDetail(phone, "600519.sh");
+                QuoteServer.Stock s = phone.Server.Stocks.First(x => x.Code == "600519.sh");
+                string screen = phone.WaitForScreen("#curPriceTextBlock \"" + s.Last.ToString("0.00") + "\"");
+                Assert.Contains("\"+" + s.Percent.ToString("0.00") + "%\"", screen);
+                Assert.Contains("\"贵州茅台(600519.sh)\"", screen);
+                Assert.Contains("#Close \"" + s.Prev.ToString("0.00") + "\"", screen);
+                Assert.Contains("/Image/redUp.png", screen);
+                Assert.Contains("600519.sh", Config.TOP_BROWSE_STOCK_LIST);
+                phone.Tap("公告");
+                phone.WaitForScreen("贵州茅台临时公告");
+            }
+        }
+
+        [Fact]
+        public void AnIndexLosesTheF10AndNoticeTabs()
+        {
+            using (Phone phone = new Phone())
+            {
+                StockDetailPage page = OpenDetail(phone, "HSI");
+                phone.WaitForScreen("恒生指数(HSI)");
+                Assert.Equal(3, ((Pivot)page.FindName("ParentPivot")).Items.Count);
+            }
+        }
+
+        [Fact]
+        public void AddingAndRemovingFromTheDetailPageChangesTheServersWatchlist()
+        {
+            using (Phone phone = new Phone())
+            {
+                OpenDetail(phone, "600036.sh");
+                phone.WaitForScreen("加入自选");
+                phone.Tap("加入自选");
+                Assert.True(PhoneDevice.WaitFor(() => phone.Messages.Contains("添加自选股成功！"), 5000));
+                Assert.Contains("600036.sh", phone.Server.Watchlist(Config.TOKEN));
+                phone.WaitForScreen("删除自选");
+
+                phone.Tap("删除自选");
+                Assert.True(PhoneDevice.WaitFor(() => phone.Messages.Contains("删除自选股成功！"), 5000));
+                Assert.DoesNotContain("600036.sh", phone.Server.Watchlist(Config.TOKEN));
+            }
+        }
+
+        [Fact]
+        public void EditingTheWatchlistDeletesOnlyTheMarkedStocks()
+        {
+            using (Phone phone = new Phone())
+            {
+                phone.WaitForPage<HomePage>();
+                PhoneDevice.WaitFor(() => Config.MYSTOCKARRAY != null, 10000);
+                PhoneDevice.Frame.Navigate(new Uri("/Code/view/stock/EditMyStockPage.xaml", UriKind.Relative));
+                phone.WaitForPage<EditMyStockPage>();
+                phone.WaitForScreen("腾讯控股");
+                phone.Tap("自选股删除");
+                Assert.Contains("请选择您要删除的自选股", phone.Messages);
+
+                phone.Tap("腾讯控股");
+                phone.Tap("自选股删除");
+                Assert.True(PhoneDevice.WaitFor(() => !phone.Server.Watchlist(Config.TOKEN).Contains("00700"), 5000));
+                Assert.Contains("600000.sh", phone.Server.Watchlist(Config.TOKEN));
+                Assert.Contains("是否删除选中自选股？", phone.Messages);
+            }
+        }
+    }
+}
