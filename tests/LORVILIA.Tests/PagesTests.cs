@@ -105,6 +105,26 @@ namespace LORVILIA.Tests
             }
         }
 
+        [Fact]
+        public void AnArticleShowsItsTextAndItsFavouriteIsListed()
+        {
+            using (Phone phone = new Phone())
+            {
+                phone.WaitForPage<HomePage>();
+                QuoteServer.News n = phone.Server.NewsItems.First(x => x.Id == "1004");
+                PhoneDevice.Frame.Navigate(new Uri("/Code/view/info/InfoTextPage.xaml?id=1004&type=" + n.Type, UriKind.Relative));
+                phone.WaitForPage<LORVILIA.Code.view.info.InfoTextPage>();
+                phone.WaitForScreen(n.Parts[0]);
+                Assert.Contains("#PageTitle \"" + n.Title + "\"", PhoneDevice.Describe());
+                phone.Tap("收藏");
+                Assert.Contains(UserConfig.FAVORLIST, f => f.StartsWith(n.Title + "&"));
+
+                PhoneDevice.Frame.Navigate(new Uri("/Code/view/info/MyFavoritePage.xaml", UriKind.Relative));
+                phone.WaitForPage<LORVILIA.Code.view.info.MyFavoritePage>();
+                phone.WaitForScreen(n.Title);
+            }
+        }
+
         private static int FreePort()
         {
             System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);

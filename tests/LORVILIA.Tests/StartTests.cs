@@ -87,15 +87,18 @@ namespace LORVILIA.Tests
             }
         }
 
-        [Fact]
-        public void ARefusedTokenEndsTheAppWithError013()
+        [Theory]
+        [InlineData(5, "W1.10.01000.1207311.10000", "013")]
+        [InlineData(0, "W1.10", "023")]
+        public void AFailedStartUpStepEndsTheAppWithItsCode(int tokenResult, string version, string code)
         {
             using (Phone phone = new Phone(start: false))
             {
-                phone.Server.TokenResult = 5;
+                phone.Server.TokenResult = tokenResult;
+                phone.Server.UpdateVersion = version;
                 phone.Start();
                 Assert.True(PhoneDevice.WaitFor(() => !phone.App.IsRunning, 30000));
-                Assert.Contains(phone.Messages, m => m.Contains("013"));
+                Assert.Contains(phone.Messages, m => m.Contains("网络连接有问题") && m.Contains(code));
             }
         }
     }
