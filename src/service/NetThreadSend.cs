@@ -17,9 +17,10 @@ namespace LORVILIA.Code.service
         private BackFun m_backFun;
 
         /// <summary>
-        /// Read once when this object is created; a page set later is not seen.
+        /// Read once when this object is created; a page set later is not seen. A current page
+        /// that shows no network link gives null.
         /// </summary>
-        private PageInterface thisPage = (PageInterface)Config.PAGEINDEX;
+        private PageInterface thisPage = Config.PAGEINDEX as PageInterface;
 
         public delegate void BackFun();
 

@@ -53,6 +53,7 @@ namespace LORVILIA.Tests
             Config.MYSTOCKLIST = new System.Collections.Generic.List<string>();
             Config.TOP_BROWSE_STOCK_LIST = new System.Collections.Generic.List<string>();
             Config.MYSTOCKARRAY = null;
+            Config.PAGEINDEX = null;
             Config.SERVER1 = Config.SERVER2 = Config.TOKEN = "";
             UserConfig.FAVORLIST = new System.Collections.Generic.List<string>();
             UserConfig.SUBSCRIBELIST = new System.Collections.Generic.List<string>();
