@@ -167,11 +167,9 @@ namespace Microsoft.Phone.Controls
             get { return header; }
             set
             {
-                UIElement old = header as UIElement;
-                if (old != null) SetParent(old, null);
+                object old = header;
                 header = value;
-                UIElement el = value as UIElement;
-                if (el != null) SetParent(el, this);
+                ReplaceChild(old, value);
             }
         }
 
@@ -200,11 +198,9 @@ namespace Microsoft.Phone.Controls
             get { return title; }
             set
             {
-                UIElement old = title as UIElement;
-                if (old != null) SetParent(old, null);
+                object old = title;
                 title = value;
-                UIElement el = value as UIElement;
-                if (el != null) SetParent(el, this);
+                ReplaceChild(old, value);
             }
         }
 

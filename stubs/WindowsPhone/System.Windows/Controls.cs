@@ -47,11 +47,9 @@ namespace System.Windows.Controls
             get { return content; }
             set
             {
-                UIElement old = content as UIElement;
+                object old = content;
                 content = value;
-                if (old != null && old.logicalParent == this) SetParent(old, null);
-                UIElement el = value as UIElement;
-                if (el != null) SetParent(el, this);
+                ReplaceChild(old, value);
             }
         }
 
@@ -254,9 +252,9 @@ namespace System.Windows.Controls
             get { return child; }
             set
             {
-                if (child != null) SetParent(child, null);
+                UIElement old = child;
                 child = value;
-                if (child != null) SetParent(child, this);
+                ReplaceChild(old, value);
             }
         }
 
@@ -541,9 +539,9 @@ namespace System.Windows.Controls.Primitives
             get { return child; }
             set
             {
-                if (child != null) SetParent(child, null);
+                UIElement old = child;
                 child = value;
-                if (child != null) SetParent(child, this);
+                ReplaceChild(old, value);
             }
         }
 

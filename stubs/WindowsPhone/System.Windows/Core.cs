@@ -351,6 +351,15 @@ namespace System.Windows
             if (Unloaded != null) Unloaded(this, new RoutedEventArgs { OriginalSource = this });
         }
 
+        /// <summary>A slot holding one child (content, header, title): the old child leaves, the new one joins.</summary>
+        internal void ReplaceChild(object oldChild, object newChild)
+        {
+            UIElement old = oldChild as UIElement;
+            if (old != null && old.logicalParent == this) SetParent(old, null);
+            UIElement el = newChild as UIElement;
+            if (el != null) SetParent(el, this);
+        }
+
         internal static void SetParent(UIElement child, DependencyObject parent)
         {
             if (child == null) return;
