@@ -79,25 +79,7 @@ namespace PhoneHost
 
         private static UIElement FindElement(string key)
         {
-            UIElement found = PhoneDevice.Find(key) as UIElement;
-            if (found != null) return found;
-            // A type name finds the first such element on the screen (for an unnamed pivot or list).
-            foreach (UIElement root in PhoneDevice.Shown())
-            {
-                UIElement hit = Walk(root).FirstOrDefault(e => e.GetType().Name == key);
-                if (hit != null) return hit;
-            }
-            return null;
-        }
-
-        private static System.Collections.Generic.IEnumerable<UIElement> Walk(UIElement e)
-        {
-            yield return e;
-            int n = System.Windows.Media.VisualTreeHelper.GetChildrenCount(e);
-            for (int i = 0; i < n; i++)
-            {
-                foreach (UIElement d in Walk((UIElement)System.Windows.Media.VisualTreeHelper.GetChild(e, i))) yield return d;
-            }
+            return PhoneDevice.Find(key) as UIElement;
         }
 
         private static bool Execute(string command)
@@ -111,7 +93,7 @@ namespace PhoneHost
                     Console.WriteLine(PhoneDevice.Describe());
                     break;
                 case "tap":
-                    object target = PhoneDevice.Find(rest) ?? FindElement(rest);
+                    object target = PhoneDevice.Find(rest);
                     if (target == null) Console.WriteLine("no element \"" + rest + "\" on the screen");
                     else PhoneDevice.Tap(target);
                     break;

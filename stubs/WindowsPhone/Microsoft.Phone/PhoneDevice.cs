@@ -110,6 +110,11 @@ namespace Microsoft.Phone
                     if (fe != null && (fe.Name == key || TextOf(fe) == key)) found.Add(e);
                 }
             }
+            // A type name finds the elements of that type (an unnamed pivot, list or row button).
+            if (found.Count == 0)
+            {
+                foreach (UIElement root in Shown()) found.AddRange(Visible(root).Where(e => e.GetType().Name == key));
+            }
             if (Page != null && Page.ApplicationBar != null)
             {
                 foreach (ApplicationBarIconButton b in Page.ApplicationBar.Buttons) if (b.Text == key) found.Add(b);
@@ -277,6 +282,7 @@ namespace Microsoft.Phone
             if (poly != null) parts.Add(poly.Points.Count + " points " + poly.Stroke);
             Rectangle rect = e as Rectangle;
             if (rect != null) parts.Add(N(rect.Width) + "x" + N(rect.Height) + " " + rect.Fill);
+            if (e.Opacity == 0) parts.Add("(transparent)");
             if (fe != null && fe.logicalParent is Canvas) parts.Add("at " + N(Canvas.GetLeft(fe)) + "," + N(Canvas.GetTop(fe)));
             sb.Append(new string(' ', depth * 2)).AppendLine(string.Join(" ", parts));
             PivotItem shown = e as PivotItem;
