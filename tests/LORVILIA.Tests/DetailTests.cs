@@ -64,6 +64,37 @@ namespace LORVILIA.Tests
                 phone.Tap("删除自选");
                 Assert.True(PhoneDevice.WaitFor(() => phone.Messages.Contains("删除自选股成功！"), 5000));
                 Assert.DoesNotContain("600036.sh", phone.Server.Watchlist(Config.TOKEN));
+
+                // Added elsewhere meanwhile: the server says it is already there.
+                lock (phone.Server.Watchlist(Config.TOKEN)) phone.Server.Watchlist(Config.TOKEN).Add("600036.sh");
+                phone.Tap("加入自选");
+                Assert.True(PhoneDevice.WaitFor(() => phone.Messages.Contains("自选股已存在！"), 5000));
+            }
+        }
+
+        [Fact]
+        public void TheNewsF10AndNoticeListsOpenTheirTexts()
+        {
+            using (Phone phone = new Phone())
+            {
+                OpenDetail(phone, "600519.sh");
+                QuoteServer.News news = phone.Server.NewsItems.First(n => n.Title.Contains("贵州茅台") || n.Type == "TYPE_161");
+                phone.WaitForScreen(news.Title);
+                phone.Tap(news.Title);
+                phone.WaitForPage<LORVILIA.Code.view.info.InfoTextPage>();
+                phone.WaitForScreen(news.Parts[0]);
+                PhoneDevice.Back();
+
+                foreach (string[] tab in new[] { new[] { "F10", "公司概况" }, new[] { "公告", "贵州茅台临时公告" } })
+                {
+                    phone.WaitForPage<StockDetailPage>();
+                    phone.Tap(tab[0]);
+                    phone.WaitForScreen(tab[1]);
+                    phone.Tap(tab[1]);
+                    phone.WaitForPage<LORVILIA.Code.view.info.InfoTextPage>();
+                    phone.WaitForScreen("贵州茅台（600519.sh）" + tab[1] + "：最新价");
+                    PhoneDevice.Back();
+                }
             }
         }
 
