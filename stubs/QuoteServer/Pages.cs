@@ -75,13 +75,13 @@ namespace QuoteServer
             List<Stock> hits = Stocks.Where(s => key != "" && (s.Code.Contains(key, StringComparison.OrdinalIgnoreCase) || s.Name.Contains(key))).ToList();
             StringBuilder sb = new StringBuilder();
             foreach (Stock s in hits.Skip(pg).Take(size)) sb.Append("<item stockid=\"" + s.Code + "\">" + Esc(s.Name + " " + s.Code) + "</item>");
-            return Xml(sb + Paging("F_WP_SearchPage?Type=0&key=" + key, pg, size, hits.Count).Replace("&PG=", "&range="));
+            return Xml(sb + Paging("F_WP_SearchPage?Type=0&key=" + key, pg, size, hits.Count).Replace("PG=", "range="));
         }
 
         private string NewsSearch(Dictionary<string, string> q)
         {
             string key = Q(q, "Key", "");
-            Dictionary<string, string> paged = new Dictionary<string, string> { { "pageNum", "20" }, { "PG", Q(q, "range", "0") } };
+            Dictionary<string, string> paged = new Dictionary<string, string> { { "pageNum", "20" }, { "PG", Q(q, "PG", Q(q, "range", "0")) } };
             string reply = NewsList(NewsItems.Where(n => key != "" && n.Title.Contains(key)).ToList(), "F_WP_SearchPage?Type=1&Key=" + key, paged);
             return reply;
         }

@@ -76,6 +76,61 @@ namespace LORVILIA.Tests
         }
 
         [Fact]
+        public void PullingUpAtTheEndOfTheStockResultsAppendsTheNextPage()
+        {
+            using (Phone phone = new Phone())
+            {
+                for (int i = 0; i < 25; i++)
+                {
+                    phone.Server.Stocks.Add(new QuoteServer.Stock { Code = (602000 + i) + ".sh", Name = "样本" + i, Lists = new string[0], Prev = 10, Open = 10, High = 10, Low = 10, Last = 10 });
+                }
+                phone.WaitForPage<HomePage>();
+                PhoneDevice.Frame.Navigate(new Uri("/Code/view/config/SearchPage.xaml", UriKind.Relative));
+                phone.WaitForPage<SearchPage>();
+                PhoneDevice.Type((TextBox)PhoneDevice.Find("StockSearchText"), "样本");
+                phone.Tap("查询");
+                phone.WaitForScreen("样本19 602019.sh");
+                Assert.DoesNotContain("样本20 ", PhoneDevice.Describe());
+
+                PhoneDevice.Drag(null, new Point(240, 600), new Point(240, 400));
+                string screen = phone.WaitForScreen("样本24 602024.sh");
+                Assert.Contains("样本0 602000.sh", screen);
+            }
+        }
+
+        [Fact]
+        public void NewsSearchPagesByPullingAndSaysWhenTheKeywordIsEmptyOrUnmatched()
+        {
+            using (Phone phone = new Phone())
+            {
+                phone.WaitForPage<HomePage>();
+                PhoneDevice.Frame.Navigate(new Uri("/Code/view/config/SearchPage.xaml", UriKind.Relative));
+                phone.WaitForPage<SearchPage>();
+                phone.Tap("资讯");
+                phone.Tap("查询");
+                Assert.Contains("查询关键字不能为空", phone.Messages);
+                PhoneDevice.Type((TextBox)PhoneDevice.Find("infoTextBox"), "无此资讯");
+                phone.Tap("查询");
+                Assert.True(PhoneDevice.WaitFor(() => phone.Messages.Contains("所查询资讯不存在"), 5000));
+
+                // Every title holds "（": 20 a page, pulling up shows the next 20, pulling down the previous.
+                QuoteServer.News[] all = phone.Server.NewsItems.ToArray();
+                PhoneDevice.Type((TextBox)PhoneDevice.Find("infoTextBox"), "（");
+                phone.Tap("查询");
+                phone.WaitForScreen(all[19].Title);
+                PhoneDevice.Drag(null, new Point(240, 600), new Point(240, 500));
+                phone.WaitForScreen(all[20].Title);
+                Assert.DoesNotContain(all[19].Title, PhoneDevice.Describe());
+                PhoneDevice.Drag(null, new Point(240, 400), new Point(240, 500));
+                phone.WaitForScreen(all[0].Title);
+
+                phone.Tap(all[0].Title);
+                phone.WaitForPage<LORVILIA.Code.view.info.InfoTextPage>();
+                phone.WaitForScreen(all[0].Parts[0]);
+            }
+        }
+
+        [Fact]
         public void AServerSetByHandTakesTheRequestsAndABadAddressIsRefused()
         {
             using (Phone phone = new Phone())
