@@ -46,7 +46,11 @@ namespace LORVILIA.Tests
                 phone.WaitForScreen("资金流向");
                 phone.Tap("资金流向");
                 phone.WaitForPage<DepthDataDetailPage>();
-                phone.WaitForScreen(phone.Server.Stocks.Where(s => s.Code.Contains(".s")).OrderByDescending(s => s.Amount).First().Name);
+                QuoteServer.Stock top = phone.Server.Stocks.Where(s => s.Code.Contains(".s")).OrderByDescending(s => s.Amount).First();
+                phone.WaitForScreen(top.Name);
+                phone.Tap("Button#1");
+                phone.WaitForPage<StockDetailPage>();
+                phone.WaitForScreen("(" + top.Code + ")");
             }
         }
 

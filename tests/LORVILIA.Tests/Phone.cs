@@ -55,6 +55,7 @@ namespace LORVILIA.Tests
             Config.MYSTOCKARRAY = null;
             Config.PAGEINDEX = null;
             Config.SERVER1 = Config.SERVER2 = Config.TOKEN = "";
+            typeof(LORVILIA.Code.view.info.InfoCentrePage).GetField("columnNewsList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             UserConfig.FAVORLIST = new System.Collections.Generic.List<string>();
             UserConfig.SUBSCRIBELIST = new System.Collections.Generic.List<string>();
             UserConfig.COLUMNLIST = new System.Collections.Generic.List<string>();
