@@ -6,6 +6,8 @@ using System.Windows.Controls;
 using LORVILIA.Code.config;
 using LORVILIA.Code.view;
 using LORVILIA.Code.view.info;
+using LORVILIA.Code.view.stock;
+using System.Linq;
 using Microsoft.Phone;
 using Xunit;
 
@@ -36,6 +38,9 @@ namespace LORVILIA.Tests
                 Assert.Equal(10, UserConfig.AUTO_REFRESH);
                 Assert.Equal(2, UserConfig.KLINE_COLOR);
 
+                LORVILIA.Code.util.MyInfoOp.AddSubscribe("银行");
+                LORVILIA.Code.util.MyInfoOp.AddColumn("要闻#/Code/view/info/InfoCentrePage.xaml?type=0");
+                LORVILIA.Code.util.MyStockOp.AddTopBrowseStockList("600519.sh");
                 PhoneDevice.Frame.Navigate(new Uri("/Code/view/config/SettingPage.xaml?type=0", UriKind.Relative));
                 phone.WaitForPage<SettingPage>();
                 phone.Answer = MessageBoxResult.Cancel;
@@ -46,6 +51,67 @@ namespace LORVILIA.Tests
                 Assert.Contains("此次操作，将要恢复系统默认值？", phone.Messages);
                 Assert.Equal(30, UserConfig.AUTO_REFRESH);
                 phone.WaitForScreen("\"红色涨 绿色跌\"");
+                Assert.Empty(UserConfig.SUBSCRIBELIST);
+                Assert.Empty(UserConfig.COLUMNLIST);
+                Assert.Empty(Config.TOP_BROWSE_STOCK_LIST);
+
+                phone.Tap("系统信息");
+                phone.WaitForScreen("\"servers1：" + phone.Server.BaseUrl + "\"");
+                Assert.Contains("\"版本信息为：" + Config.VERSION + "\"", PhoneDevice.Describe());
+            }
+        }
+
+        [Fact]
+        public void TheRefreshIntervalAndTheColourSettingReachTheListsAndTheQuote()
+        {
+            using (Phone phone = new Phone())
+            {
+                phone.WaitForPage<HomePage>();
+                Func<string, int> sent = type => phone.Server.Requests.Count(r => r == "F_WP_DataListPage?type=" + type);
+                foreach (string[] choice in new[] { new[] { "不自动刷新", "1", "dapan" }, new[] { "高速型10秒一次", "2", "global" } })
+                {
+                    PhoneDevice.Frame.Navigate(new Uri("/Code/view/config/SettingPage.xaml?type=0", UriKind.Relative));
+                    phone.WaitForPage<SettingPage>();
+                    phone.Tap("RefreshNum");
+                    phone.Tap(choice[0]);
+                    phone.Tap("确定");
+                    PhoneDevice.Frame.Navigate(new Uri("/Code/view/stock/StockListPage.xaml?type=" + choice[1], UriKind.Relative));
+                    phone.WaitForPage<StockListPage>();
+                    PhoneDevice.Wait(5000);
+                    Assert.Equal(1, sent(choice[2]));
+                    PhoneDevice.WaitFor(() => sent(choice[2]) > 1, 8000);
+                    Assert.Equal(int.Parse(choice[1]), sent(choice[2]));
+                }
+
+                // 红色跌 绿色涨: a rise shows green in the lists and the green up arrow on the quote.
+                PhoneDevice.Frame.Navigate(new Uri("/Code/view/config/SettingPage.xaml?type=0", UriKind.Relative));
+                phone.WaitForPage<SettingPage>();
+                phone.Tap("UpDownSetting");
+                PhoneDevice.Frame.Navigate(new Uri("/Code/view/stock/StockListPage.xaml?type=0", UriKind.Relative));
+                phone.WaitForPage<StockListPage>();
+                QuoteServer.Stock s = phone.Server.Stocks.First(x => x.Code == "600000.sh");
+                phone.WaitForScreen("\"" + s.Last.ToString("0.00") + "\" Green");
+                phone.Tap("Button#1");
+                phone.WaitForPage<StockDetailPage>();
+                phone.WaitForScreen("/Image/greenUp.png");
+            }
+        }
+
+        [Fact]
+        public void TheCustomerServiceAndAboutRowsShowTheirPopups()
+        {
+            using (Phone phone = new Phone())
+            {
+                phone.WaitForPage<HomePage>();
+                PhoneDevice.Frame.Navigate(new Uri("/Code/view/config/SettingPage.xaml?type=1", UriKind.Relative));
+                phone.WaitForPage<SettingPage>();
+                phone.Tap("客服电话");
+                phone.WaitForScreen("\"帮助-客服电话\"");
+                phone.Tap("确定");
+                Assert.DoesNotContain("[popup]", PhoneDevice.Describe());
+                phone.Tap("关于");
+                phone.WaitForScreen("\"帮助-关于\"");
+                Assert.Contains("\"" + Config.VERSION + "\"", PhoneDevice.Describe());
             }
         }
 
