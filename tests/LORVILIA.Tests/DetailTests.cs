@@ -27,10 +27,10 @@ namespace LORVILIA.Tests
             {
                 OpenDetail(phone, "600519.sh");
                 QuoteServer.Stock s = phone.Server.Stocks.First(x => x.Code == "600519.sh");
-                string screen = phone.WaitForScreen("#curPriceTextBlock \"" + s.Last.ToString("0.00") + "\"");
+                phone.WaitForScreen("#curPriceTextBlock \"" + s.Last.ToString("0.00") + "\"");
+                string screen = phone.WaitForScreen("#Close \"" + s.Prev.ToString("0.00") + "\"");
                 Assert.Contains("\"+" + s.Percent.ToString("0.00") + "%\"", screen);
                 Assert.Contains("\"贵州茅台(600519.sh)\"", screen);
-                Assert.Contains("#Close \"" + s.Prev.ToString("0.00") + "\"", screen);
                 Assert.Contains("/Image/redUp.png", screen);
                 Assert.Contains("600519.sh", Config.TOP_BROWSE_STOCK_LIST);
                 phone.Tap("公告");
