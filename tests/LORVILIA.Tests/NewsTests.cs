@@ -151,7 +151,7 @@ namespace LORVILIA.Tests
                 phone.WaitForPage<HomePage>();
                 Assert.Equal(new[] { "银行" }, UserConfig.SUBSCRIBELIST.Where(s => s != ""));
                 Assert.Equal(new[] { "港股#/Code/view/info/InfoCentrePage.xaml?type=6" }, UserConfig.COLUMNLIST.Where(s => s != ""));
-                Assert.Single(UserConfig.FAVORLIST.Where(s => s.StartsWith("大宗商品价格回落")));
+                Assert.Single(UserConfig.FAVORLIST, s => s.StartsWith("大宗商品价格回落"));
             }
         }
     }

@@ -44,6 +44,7 @@ namespace LORVILIA.Tests
         /// <summary>A fresh start of the app (its statics as a new process has them).</summary>
         public void Start(bool network = true)
         {
+            EndPages();
             Deployment.Current.Dispatcher.Clear();
             Popup.CloseAll();
             Config.HASTOKEN = false;
@@ -94,9 +95,18 @@ namespace LORVILIA.Tests
             Deployment.Current.Dispatcher.Pump();
         }
 
+        /// <summary>
+        /// Unloads the shown page of the app run before, as the end of its process would, so its
+        /// refresh thread stops (on the phone the threads end with the app).
+        /// </summary>
+        private static void EndPages()
+        {
+            if (PhoneDevice.Frame != null) PhoneDevice.Frame.Content = null;
+        }
+
         public void Dispose()
         {
-            if (App != null && App.IsRunning && PhoneDevice.Frame != null) Deployment.Current.Dispatcher.Run(() => PhoneDevice.Frame.Content = null);
+            EndPages();
             Deployment.Current.Dispatcher.Clear();
             Popup.CloseAll();
             Server.Dispose();
