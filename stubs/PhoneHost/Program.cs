@@ -77,11 +77,6 @@ namespace PhoneHost
             return 0;
         }
 
-        private static UIElement FindElement(string key)
-        {
-            return PhoneDevice.Find(key) as UIElement;
-        }
-
         private static bool Execute(string command)
         {
             string[] w = command.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -98,18 +93,18 @@ namespace PhoneHost
                     else PhoneDevice.Tap(target);
                     break;
                 case "select":
-                    Selector selector = w.Length > 2 ? FindElement(string.Join(" ", w.Skip(1).Take(w.Length - 2))) as Selector : null;
+                    Selector selector = w.Length > 2 ? PhoneDevice.Find(string.Join(" ", w.Skip(1).Take(w.Length - 2))) as Selector : null;
                     if (selector == null) Console.WriteLine("usage: select <list or pivot> <index>");
                     else PhoneDevice.Select(selector, int.Parse(w[w.Length - 1]));
                     break;
                 case "type":
-                    TextBox box = w.Length > 1 ? FindElement(w[1]) as TextBox : null;
+                    TextBox box = w.Length > 1 ? PhoneDevice.Find(w[1]) as TextBox : null;
                     if (box == null) Console.WriteLine("usage: type <text box> <text>");
                     else PhoneDevice.Type(box, rest.Substring(w[1].Length).Trim());
                     break;
                 case "drag":
                     if (w.Length < 5) { Console.WriteLine("usage: drag <x1> <y1> <x2> <y2> [element]"); break; }
-                    UIElement on = w.Length > 5 ? FindElement(string.Join(" ", w.Skip(5))) : null;
+                    UIElement on = w.Length > 5 ? PhoneDevice.Find(string.Join(" ", w.Skip(5))) as UIElement : null;
                     PhoneDevice.Drag(on, new Point(double.Parse(w[1]), double.Parse(w[2])), new Point(double.Parse(w[3]), double.Parse(w[4])));
                     break;
                 case "back":

@@ -5,9 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using LORVILIA.Code.entity;
-using LORVILIA.Code.view;
 using LORVILIA.Code.view.ctrl;
-using LORVILIA.Code.view.stock;
 using Microsoft.Phone;
 using Microsoft.Phone.Controls;
 using Xunit;
@@ -19,9 +17,7 @@ namespace LORVILIA.Tests
     {
         private static QuoteServer.Stock OpenTab(Phone phone, string code, string tab)
         {
-            phone.WaitForPage<HomePage>();
-            PhoneDevice.Frame.Navigate(new Uri("/Code/view/stock/StockDetailPage.xaml?id=" + code, UriKind.Relative));
-            phone.WaitForPage<StockDetailPage>();
+            DetailTests.OpenDetail(phone, code);
             phone.WaitForScreen("#curPriceTextBlock");
             phone.Tap(tab);
             return phone.Server.Stocks.First(s => s.Code == code);

@@ -13,7 +13,7 @@ namespace LORVILIA.Tests
     /// <summary>The stock detail page and the watchlist.</summary>
     public class DetailTests
     {
-        private static StockDetailPage OpenDetail(Phone phone, string code)
+        internal static StockDetailPage OpenDetail(Phone phone, string code)
         {
             phone.WaitForPage<HomePage>();
             PhoneDevice.Frame.Navigate(new Uri("/Code/view/stock/StockDetailPage.xaml?id=" + code, UriKind.Relative));

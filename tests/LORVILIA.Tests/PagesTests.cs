@@ -138,7 +138,7 @@ namespace LORVILIA.Tests
         public void AServerSetByHandTakesTheRequestsAndABadAddressIsRefused()
         {
             using (Phone phone = new Phone())
-            using (QuoteServer.Server other = new QuoteServer.Server(FreePort()).Start())
+            using (QuoteServer.Server other = new QuoteServer.Server(Phone.FreePort()).Start())
             {
                 phone.WaitForPage<HomePage>();
                 PhoneDevice.Frame.Navigate(new Uri("/Code/view/config/SearchPage.xaml", UriKind.Relative));
@@ -182,15 +182,6 @@ namespace LORVILIA.Tests
                 phone.WaitForPage<LORVILIA.Code.view.info.MyFavoritePage>();
                 phone.WaitForScreen(n.Title);
             }
-        }
-
-        private static int FreePort()
-        {
-            System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
     }
 }

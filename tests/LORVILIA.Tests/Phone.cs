@@ -32,13 +32,18 @@ namespace LORVILIA.Tests
         {
             IsolatedStorageSettings.Root = storage ?? Path.Combine(Path.GetTempPath(), "lorvilia-tests-" + Guid.NewGuid().ToString("N"));
             IsolatedStorageSettings.Reload();
+            Server = new QuoteServer.Server(FreePort()).Start();
+            MessageBox.Answer = (text, caption, button) => { lock (Messages) Messages.Add(text); return Answer; };
+            if (start) Start();
+        }
+
+        public static int FreePort()
+        {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Server = new QuoteServer.Server(port).Start();
-            MessageBox.Answer = (text, caption, button) => { lock (Messages) Messages.Add(text); return Answer; };
-            if (start) Start();
+            return port;
         }
 
         /// <summary>A fresh start of the app (its statics as a new process has them).</summary>
