@@ -1,7 +1,8 @@
 // Stand-in for the phone starting the app: points the app at the token server given as its
 // argument (Config.TOKEN_URL, with the debug switch off so requests follow the server1 handed out),
 // creates App, raises Launching, navigates to the manifest's start page and pumps the UI thread,
-// reading the user's commands on standard input.
+// reading the user's commands on standard input. When its loop ends the whole process ends, as the
+// app's threads ended with the app on the phone.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -74,6 +75,7 @@ namespace PhoneHost
                 if (!ended) PhoneDevice.Wait(300);
             }
             if (ended) Console.WriteLine("[app ended" + (app.EndedBy != null ? ": " + app.EndedBy.GetType().Name + " " + app.EndedBy.Message : "") + "]");
+            Environment.Exit(0);
             return 0;
         }
 

@@ -14,7 +14,7 @@ namespace System.IO.IsolatedStorage
         private readonly string file;
 
         /// <summary>The folder that holds each app's settings file.</summary>
-        public static string Root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PhoneIsolatedStorage");
+        public static string Root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "PhoneIsolatedStorage");
 
         public static IsolatedStorageSettings ApplicationSettings
         {
