@@ -4,6 +4,8 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Shapes;
 using LORVILIA.Code.entity;
 using LORVILIA.Code.view.ctrl;
 using Microsoft.Phone;
@@ -73,6 +75,25 @@ namespace LORVILIA.Tests
                 phone.WaitForScreen(s.Name + "临时公告");
                 Assert.Equal(4, ((Pivot)PhoneDevice.Find("ParentPivot")).SelectedIndex);
                 Assert.Contains(phone.Server.Requests, r => r.StartsWith("F_MLHPInfoList") && r.Contains("time=1000"));
+            }
+        }
+
+        [Fact]
+        public void AnotherPriceReplyRedrawsTheMinuteChartFromTheEmptyPanel()
+        {
+            using (Phone phone = new Phone())
+            {
+                QuoteServer.Stock s = OpenTab(phone, "600000.sh", "分时");
+                phone.WaitForScreen("Polyline 241 points Yellow");
+                Canvas price = (Canvas)PhoneDevice.Find("MlineCanvas"), volume = (Canvas)PhoneDevice.Find("AmountCanvas");
+                string[] scale = price.Children.OfType<TextBlock>().Select(t => t.Text).ToArray();
+                s.Last = 8.40;
+                s.High = 8.45;
+                phone.Tap("刷新");
+                Assert.True(PhoneDevice.WaitFor(() => !price.Children.OfType<TextBlock>().Any(t => t.Text == scale[1]), 10000));
+                Assert.Equal(scale.Length, price.Children.OfType<TextBlock>().Count());
+                Assert.Equal(2, price.Children.OfType<Polyline>().Count());
+                Assert.Equal(241, volume.Children.OfType<Line>().Count(l => ((SolidColorBrush)l.Stroke).Color == Colors.Yellow));
             }
         }
 

@@ -55,6 +55,34 @@ namespace LORVILIA.Tests
         }
 
         [Fact]
+        public void BackOnTheSecondDepthTabShowsThatTabsTable()
+        {
+            using (Phone phone = new Phone())
+            {
+                phone.WaitForPage<HomePage>();
+                PhoneDevice.Frame.Navigate(new Uri("/Code/view/stock/DeepDataPage.xaml", UriKind.Relative));
+                phone.WaitForPage<DeepDataPage>();
+                phone.WaitForScreen("涨跌排行");
+                phone.Tap("涨跌排行");
+                phone.WaitForPage<DepthDataDetailPage>();
+                PhoneDevice.Select((Pivot)PhoneDevice.Find("depthPivot"), 1);
+                QuoteServer.Stock[] a = phone.Server.Stocks.Where(s => s.Code.Contains(".s")).OrderBy(s => s.Percent).ToArray();
+                phone.WaitForScreen(a[0].Name);
+                phone.Tap("Button#1");
+                phone.WaitForPage<StockDetailPage>();
+                int sent = phone.Server.Requests.Count;
+                PhoneDevice.Back();
+                phone.WaitForPage<DepthDataDetailPage>();
+                Assert.True(PhoneDevice.WaitFor(() => phone.Server.Requests.Skip(sent).Any(r => r.Contains("type=depth_")), 5000));
+                PhoneDevice.Wait(500);
+                Assert.Contains(phone.Server.Requests.Skip(sent), r => r.Contains("type=depth_fall"));
+                string screen = PhoneDevice.Describe();
+                Assert.Contains(a[0].Name, screen);
+                Assert.DoesNotContain(a[a.Length - 1].Name, screen);
+            }
+        }
+
+        [Fact]
         public void StockSearchListsMatchesWithTheirWatchlistIconAndSaysWhenNothingMatches()
         {
             using (Phone phone = new Phone())

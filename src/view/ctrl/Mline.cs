@@ -218,6 +218,17 @@ namespace LORVILIA.Code.view.ctrl
             // already added to the canvases.
             try
             {
+                // Each redraw starts from the empty panel and its frame; the info box and the
+                // crosshair stay where they are.
+                foreach (UIElement drawn in MlineCanvas.Children.Where(c => c != infoWindow && c != priceYB).ToList())
+                {
+                    MlineCanvas.Children.Remove(drawn);
+                }
+                foreach (UIElement drawn in AmountCanvas.Children.Where(c => c != amountYB).ToList())
+                {
+                    AmountCanvas.Children.Remove(drawn);
+                }
+                PaintMainPanel();
                 CalcSmma();
                 // Scale labels are drawn only for flag 1, although the volume panel exists for any
                 // non-zero flag.

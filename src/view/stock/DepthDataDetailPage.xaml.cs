@@ -92,7 +92,7 @@ namespace LORVILIA.Code.view.stock
             Config.PAGEINDEX = this;
             //启动信号
 
-            type = Config.DEP_INFO_LIST[1].msg;
+            type = Config.DEP_INFO_LIST[index+1].msg;
             isLive = true;
             // As on the other list pages, the refresh thread does the first load when auto
             // refresh is on.
