@@ -112,9 +112,11 @@ namespace LORVILIA.Tests
         public void Dispose()
         {
             EndPages();
+            Server.Dispose();
+            // Replies still on their way land in this app, as they would before its process ended.
+            PhoneDevice.Wait(300);
             Deployment.Current.Dispatcher.Clear();
             Popup.CloseAll();
-            Server.Dispose();
         }
     }
 }
