@@ -37,9 +37,13 @@ namespace LORVILIA.Code.service
         /// </summary>
         private void CallBack()
         {
-            if (sendRequest.errorCode == 0)
+            // Replies of two requests of one server may land at once; they are read one at a time.
+            lock (this)
             {
-                GetRes();
+                if (sendRequest.errorCode == 0)
+                {
+                    GetRes();
+                }
             }
         }
 

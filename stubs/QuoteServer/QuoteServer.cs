@@ -54,6 +54,10 @@ namespace QuoteServer
         /// <summary>Every request path received, in order (a request is a path and its query).</summary>
         public readonly List<string> Requests = new List<string>();
 
+        /// <summary>Requests being answered now, and when the last answer was sent (Environment.TickCount64).</summary>
+        public int Open;
+        public long LastAnswered;
+
         public Server(int port)
         {
             string dir = Path.Combine(AppContext.BaseDirectory, "data");
@@ -104,6 +108,7 @@ namespace QuoteServer
 
         private void Handle(HttpListenerContext ctx)
         {
+            Interlocked.Increment(ref Open);
             byte[] body;
             int status = 200;
             try
@@ -131,6 +136,8 @@ namespace QuoteServer
             {
                 // The server was stopped while answering, or the caller went away.
             }
+            Interlocked.Exchange(ref LastAnswered, Environment.TickCount64);
+            Interlocked.Decrement(ref Open);
         }
 
         private static Dictionary<string, string> Query(string query)

@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using LORVILIA;
@@ -83,10 +84,14 @@ namespace LORVILIA.Tests
             return PhoneDevice.Page as T;
         }
 
-        /// <summary>Pumps until the screen shows the text.</summary>
+        /// <summary>
+        /// Pumps until the screen shows the text and the replies still on their way have landed
+        /// (the server has had no request open for a short while).
+        /// </summary>
         public string WaitForScreen(string text, int timeout = 10000)
         {
-            PhoneDevice.WaitFor(() => PhoneDevice.Describe().Contains(text), timeout);
+            PhoneDevice.WaitFor(() => PhoneDevice.Describe().Contains(text) && Volatile.Read(ref Server.Open) == 0
+                && Environment.TickCount64 - Interlocked.Read(ref Server.LastAnswered) > 300, timeout);
             string screen = PhoneDevice.Describe();
             Assert.True(screen.Contains(text), "\"" + text + "\" not on the screen:\n" + screen);
             return screen;
