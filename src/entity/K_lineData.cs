@@ -136,10 +136,10 @@ namespace LORVILIA.Code.entity
                 return;
             }
 
-            // The fields are separated by semicolons; the guard checks more than three but seven
-            // fields are read, so a row needs at least seven parts.
+            // The fields are separated by semicolons; seven fields are read, so a row with fewer
+            // parts leaves every price null.
             string[] ss = Util.GetNode(data, ";");
-            if(ss.Length>3)
+            if(ss.Length>6)
             {
                 time = new MinuteDataColor(ss[0]);
                 openPrice = new MinuteDataColor(ss[1]);

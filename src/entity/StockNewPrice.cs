@@ -30,9 +30,9 @@ namespace LORVILIA.Code.entity
              {
                  String[] titles = LORVILIA.Code.util.Util.GetNode(this.title, ",");
                  String[] datas = LORVILIA.Code.util.Util.GetNode(this.data, ";");
-                 // Takes the longer of the two lengths, so if the counts differ, indexing the
-                 // shorter array throws.
-                 int length = datas.Length > titles.Length ? datas.Length : titles.Length;//谁的长度更背 则用谁的长度方便循环
+                 // Takes the shorter of the two lengths, so a title or row without its partner is
+                 // left out.
+                 int length = datas.Length < titles.Length ? datas.Length : titles.Length;//谁的长度更短 则用谁的长度方便循环
                  for (int i = 0; i < length; i++)
                  {
                      StockPriceData stockPriceData = new StockPriceData(titles[i]);

@@ -101,11 +101,21 @@ namespace LORVILIA.Code.service
             // CreateSend runs.
             byte[] data =encode.GetBytes(GetPostData(this.m_nameValue));
             string s = Convert.ToBase64String(data);
-            Stream postStream = request.EndGetRequestStream(ar);           
-            postStream.Write(data, 0, data.Length);
-            postStream.Close();
-            request.BeginGetResponse(new AsyncCallback(this.ResponseCallback), request);
-           
+            // A failure before the response is asked for ends the request as ResponseCallback does.
+            try
+            {
+                Stream postStream = request.EndGetRequestStream(ar);           
+                postStream.Write(data, 0, data.Length);
+                postStream.Close();
+                request.BeginGetResponse(new AsyncCallback(this.ResponseCallback), request);
+            }
+            catch
+            {
+                m_reError = true;
+                m_errorCode = 2;
+                m_backFun();
+                m_live = true;
+            }
         }
 
         /// <summary>

@@ -40,7 +40,11 @@ namespace LORVILIA.Code.service
                         thisPage.StartNetLink();
                     }
                 });
-            m_netHttpRequest.DoPost();
+            // A request that is not sent (no server set) ends at once with its error code.
+            if (!m_netHttpRequest.DoPost())
+            {
+                GetUrlThread();
+            }
         }
 
         /// <summary>

@@ -73,11 +73,10 @@ namespace LORVILIA.Code.util
         public static int DecodeUShort(Byte[] ds, int index)
         {
             int v = DecodeShort(ds, index);
-            // Only the value 255, bytes 0x00 0xFF, is mapped to 0; everything else is returned as
-            // read.
-            if (v == 0xFF)
+            // A negative short is read back as unsigned, so 0xFF 0xFE gives 65534.
+            if (v < 0)
             {
-                return 0;
+                return v + 0x10000;
             }
 
             return v;

@@ -72,9 +72,18 @@ namespace LORVILIA.Code.util
         private void RequestSendCallBack(IAsyncResult ar)
         {
             HttpWebRequest webRequest = (HttpWebRequest)ar.AsyncState;
-            // The request stream is never written or closed. The response is asked for straight
-            // away.
-            webRequest.BeginGetResponse(new AsyncCallback(ResponseCallback), webRequest);
+            // Nothing is written: the request stream is closed empty before the response is asked
+            // for. A failure here counts as a network failure, "011".
+            try
+            {
+                webRequest.EndGetRequestStream(ar).Close();
+                webRequest.BeginGetResponse(new AsyncCallback(ResponseCallback), webRequest);
+            }
+            catch
+            {
+                MobileConfig.NET_ERROR_CODE = "011";
+                Config.HASTOKEN = false;
+            }
         }
 
         private void ResponseCallback(IAsyncResult ar)

@@ -57,7 +57,11 @@ namespace LORVILIA.Code.util
         public static String[,] ParseVar(String url) 
         {
             String[] vs = GetNode(url, "&");
-            // GetNode returns null for an empty url, so an empty input throws here.
+            // GetNode returns null for an empty url, which gives no pairs.
+            if (vs == null)
+            {
+                return null;
+            }
             String[,] strs = new String[vs.Length, 2];
             for (int i = 0; i < vs.Length; i++)
             {

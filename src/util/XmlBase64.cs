@@ -20,10 +20,11 @@ namespace LORVILIA.Code.util
             {
                 return str;
             }
-            sbyte[] b = DecodeToByte(str);
+            // The "~" marker is not part of the data.
+            sbyte[] b = DecodeToByte(str.Substring(1));
 
-            // DecodeToByte returns null when decoding throws, so b.Length then fails.
-            return Utf8_decode(b, 0, b.Length);
+            // DecodeToByte returns null when decoding throws, and so does this.
+            return b == null ? null : Utf8_decode(b, 0, b.Length);
         }
 
         public static string Encode(string str)
@@ -37,8 +38,7 @@ namespace LORVILIA.Code.util
         }
 
         /// <summary>
-        /// Standard 64-char alphabet with no '=' padding; a null buf starts with the text of
-        /// data.Length*3/2, not empty.
+        /// Standard 64-char alphabet with no '=' padding; a null buf starts empty.
         /// </summary>
         public static string Encode(sbyte[] data, int start, int len, string buf)
         {
@@ -47,13 +47,12 @@ namespace LORVILIA.Code.util
 
             if (buf == null)
             {
-                int key_len = data.Length * 3 / 2;
-                buf =  key_len.ToString() ;
+                buf = "";
             }
 
             // Full 3-byte groups give 4 chars each; a 2-byte rest gives 3 chars, a 1-byte rest 2
             // chars.
-            int end = len - 3;
+            int end = start + len - 3;
             int i = start;
             int n;
 
@@ -86,13 +85,13 @@ namespace LORVILIA.Code.util
         }
 
         /// <summary>
-        /// Returns the alphabet index, 0 for '*', and -1 for unknown chars, which corrupts the
-        /// shifted sum.
+        /// Returns the alphabet index, 0 for '*' and the '=' padding, and -1 for unknown chars,
+        /// which corrupts the shifted sum.
         /// </summary>
         public  static int Decode(char c, int key)
         {
             char[] char_key = baseSting[key].ToCharArray();
-            if (c == '*')
+            if (c == '*' || c == '=')
             {
                 return 0;
             }
@@ -136,7 +135,7 @@ namespace LORVILIA.Code.util
         }
 
         /// <summary>
-        /// The "~" marker is not stripped here and decodes like any other char; decoding stops at
+        /// Expects the data without the "~" marker, which Decode(string) strips; decoding stops at
         /// the first '='.
         /// </summary>
         public static void Decode(String s, List<sbyte> bos)

@@ -244,8 +244,6 @@ namespace QuoteServer
                     body.AddRange(b);
                 }
             }
-            // The app reads an end offset of 255 as an empty list, so a zero-length entry moves it.
-            if (body.Count + 2 == 255) body.AddRange(new byte[] { 0, 0 });
             int end = body.Count + 2;
             body.InsertRange(0, new[] { (byte)(end >> 8), (byte)end });
             return Frame(body.ToArray(), 35);

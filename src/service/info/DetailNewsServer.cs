@@ -47,7 +47,9 @@ namespace LORVILIA.Code.service.info
                                 }
                             }
                             // ReadCItem must run right after the item's attributes are read,
-                            // because it consumes the item's children from the same reader.
+                            // because it consumes the item's children from the same reader; an
+                            // empty item has none.
+                            reader.MoveToElement();
                             ReadCItem(reader, detailNews);
                             detailNewsList.Add(detailNews);
                         }
@@ -59,12 +61,12 @@ namespace LORVILIA.Code.service.info
             m_backfun(detailNewsList);
         }
         /// <summary>
-        /// Returns at the first end tag, which on well-formed input closes the item, so the outer
-        /// loop goes on with the next item.
+        /// Returns at the item's end tag, so the outer loop goes on with the next item; an empty
+        /// item is not scanned.
         /// </summary>
         private void ReadCItem(XmlReader reader, DetailNewsObj detailNews)
         {
-            if (reader != null)
+            if (reader != null && !reader.IsEmptyElement)
             {
                 while (reader.Read())
                 {
@@ -97,7 +99,7 @@ namespace LORVILIA.Code.service.info
                     }
                     else
                     {
-                        if (reader.NodeType == XmlNodeType.EndElement)
+                        if (reader.NodeType == XmlNodeType.EndElement && "item".Equals(reader.Name.ToLower()))
                         {
                             return;
                         }

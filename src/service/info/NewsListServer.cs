@@ -67,9 +67,11 @@ namespace LORVILIA.Code.service.info
                                     tmpinfo.type = recXml.Value;
                                 }
                             }
-                            // The first text node after the item start is taken as the title; this
-                            // read also consumes nodes, so the outer loop resumes after it.
-                            while (recXml.Read())
+                            // The first text node inside the item is taken as the title; this read
+                            // also consumes nodes, so the outer loop resumes after it. An empty item
+                            // has no title.
+                            recXml.MoveToElement();
+                            while (!recXml.IsEmptyElement && recXml.Read() && recXml.NodeType != XmlNodeType.EndElement)
                             {
                                 if (recXml.NodeType == XmlNodeType.Text)
                                 {

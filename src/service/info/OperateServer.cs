@@ -57,7 +57,8 @@ namespace LORVILIA.Code.service.info
                             }
                             operate.isChild = false;
                             // Reads any child entries right after the item's attributes; this
-                            // consumes the reader up to the next end tag.
+                            // consumes the reader up to the item's end tag. An empty item has none.
+                            xmlReader.MoveToElement();
                             ReadCItem(xmlReader,operate);
                             opList.Add(operate);
                            
@@ -71,13 +72,13 @@ namespace LORVILIA.Code.service.info
         }
 
         /// <summary>
-        /// Gathers "citem" elements until the first end tag; isChild becomes true only if at least
+        /// Gathers "citem" elements until the item's end tag; isChild becomes true only if at least
         /// one is found.
         /// </summary>
         private void ReadCItem(XmlReader reader, Operate operate) 
         {
             operate.opChild = new List<OperateChild>();
-            if (reader != null)
+            if (reader != null && !reader.IsEmptyElement)
             {
                 while (reader.Read())
                 {
@@ -105,11 +106,9 @@ namespace LORVILIA.Code.service.info
                             operate.opChild.Add(operateChild);
                         }
                     }
-                    else if (reader.NodeType == XmlNodeType.EndElement)
+                    else if (reader.NodeType == XmlNodeType.EndElement && "item".Equals(reader.Name.ToLower()))
                     {
-                        // The first end tag found ends the item; an item written as an empty
-                        // element has none of its own, so the scan continues into the following
-                        // elements.
+                        // The item's end tag ends it; an empty item is not scanned.
                         return;
                     }
                 }

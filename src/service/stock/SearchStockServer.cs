@@ -59,9 +59,10 @@ namespace LORVILIA.Code.service.stock
                                 }
                             }
 
-                            // The item's text is its first text node; for an item with no text
-                            // this read runs into the following nodes and takes their text.
-                            while (reader.Read())
+                            // The item's text is its first text node; an item with no text has
+                            // no message.
+                            reader.MoveToElement();
+                            while (!reader.IsEmptyElement && reader.Read() && reader.NodeType != XmlNodeType.EndElement)
                             {
                                 if (reader.NodeType == XmlNodeType.Text)
                                 {

@@ -45,8 +45,8 @@ namespace LORVILIA.Code.service.stock
                         {
                             // Moves forward to the first text node and keeps it as the title line;
                             // the loop stops there, so any later text in that element is not read
-                            // here.
-                            while (reader.Read())
+                            // here. An empty sortstr gives no title.
+                            while (!reader.IsEmptyElement && reader.Read() && reader.NodeType != XmlNodeType.EndElement)
                             {
                                 if (reader.NodeType == XmlNodeType.Text)
                                 {

@@ -48,8 +48,8 @@ namespace LORVILIA.Code.util.tools
             arTR = new Single[data.Count];
             Single[] result = new Single[arTR.Length];
             Single a, b, c;
-            // Day 0 has no previous close, so its range is high minus close of that same day.
-            result[0] = Single.Parse(data[0].highPrice.name) - Single.Parse(data[0].closePrice.name);
+            // Day 0 has no previous close, so its range is high minus low of that same day.
+            result[0] = Single.Parse(data[0].highPrice.name) - Single.Parse(data[0].lowPrice.name);
 
             for (int i = 1; i < data.Count; i++)
             {
@@ -111,8 +111,8 @@ namespace LORVILIA.Code.util.tools
             getMTR();
             getDM();
             PDI = new Single[data.Count];
-            // PDI[0] stays 0 since the loop starts at 1, while MDI below computes day 0.
-            for (int i = 1; i < data.Count; i++)
+            // Day 0 is computed as MDI below computes it.
+            for (int i = 0; i < data.Count; i++)
             {
                 // Zero smoothed range would divide by zero, so the index is pinned at 100.
                 if (arMTR[i] == 0f)

@@ -70,9 +70,9 @@ namespace LORVILIA.Code.util.tools
         {
             float sum = 0;//求和
             float lastSum = 0;//前一日数据的EMA
-            // Sums from index through period inclusive but divides by period, and returns the
-            // absolute value of the sum.
-            for (int i = index; i <= period; i++)
+            // Sums the period values from index and divides by period, and returns the absolute
+            // value of the mean.
+            for (int i = index; i < index + period; i++)
             {
                 sum += data[i];
             }

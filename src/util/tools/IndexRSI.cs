@@ -82,10 +82,10 @@ namespace LORVILIA.Code.util.tools
                 {
                     if(AU[i]==0)
                     {
-                        RSI[i] = 100;
+                        RSI[i] = (float)50.00;
                     }else
                     {
-                        RSI[i] = (float)50.00;
+                        RSI[i] = 100;
                     }
                     
                 }else

@@ -49,12 +49,16 @@ namespace LORVILIA.Code.util.tools
             }
             else
             {
-                // Too few points: SMMA is set to null, so callers must check it, and later calls
-                // cannot refill it.
+                // Too few points: SMMA is set to null, so callers must check it; a later call with
+                // enough points makes it again.
                 if (Count < Period)
                 {
                     this.SMMA = null;
                     return true;
+                }
+                if (this.SMMA == null)
+                {
+                    this.SMMA = new double[MAX_DATA_COUNT];
                 }
                 // The first Period points get the mean of what exists so far, e.g. prices 2,4 give
                 // 2 then 3.
