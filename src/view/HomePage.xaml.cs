@@ -42,6 +42,10 @@ namespace LORVILIA.Code.view
         ///</summary>
         int pivotIndex;
         bool isLive = true;
+        /// <summary>
+        /// 自选刷新线程; only the thread held here keeps refreshing, and unload clears it.
+        /// </summary>
+        Thread refreshThread;
         public HomePage()
         {
             InitializeComponent();
@@ -94,8 +98,8 @@ namespace LORVILIA.Code.view
             // refresh thread does the first load as well.
             if (UserConfig.AUTO_REFRESH > 0)
             {
-                Thread thread = new Thread(GetDataThread);
-                thread.Start();
+                refreshThread = new Thread(GetDataThread);
+                refreshThread.Start();
             }
             else
             {
@@ -104,25 +108,26 @@ namespace LORVILIA.Code.view
         }
 
         /// <summary>
-        /// Any exception from a refresh or the sleep is swallowed so the timer keeps going. A
-        /// failing refresh is therefore retried every period without any report.
+        /// Any exception from a refresh is swallowed so the timer keeps going. A failing refresh is
+        /// therefore retried every period without any report.
         /// </summary>
         public void GetDataThread()
         {
-            while (isLive)
+            while (isLive && refreshThread == Thread.CurrentThread)
             {
                 try
                 {
                     myStockInfoServer.Run();
-                    // Runs on a background thread, so the wait between refreshes is AUTO_REFRESH
-                    // seconds. For example, a value of 30 sleeps 30000 ms. The loop only stops
-                    // once isLive turns false, and it can take up to one full sleep to notice.
-                    Thread.Sleep(UserConfig.AUTO_REFRESH * 1000);
                 }
                 catch
                 {
 
                 }
+                // Runs on a background thread, so the wait between refreshes is AUTO_REFRESH
+                // seconds. For example, a value of 30 sleeps 30000 ms. The loop only stops once
+                // isLive turns false or another thread takes over, and it can take up to one full
+                // sleep to notice.
+                Thread.Sleep(UserConfig.AUTO_REFRESH * 1000);
             }
         }
 
@@ -195,9 +200,13 @@ namespace LORVILIA.Code.view
         private void PhoneApplicationPage_Loaded(object sender, RoutedEventArgs e)
         {
             Config.PAGEINDEX = this;
-            // This resets the flag cleared on unload. It does not restart the refresh thread,
-            // because only LoadMyStock starts one.
+            // This resets the flag cleared on unload, and restarts the refresh thread that the
+            // unload ended.
             isLive = true;
+            if (refreshThread == null && UserConfig.AUTO_REFRESH > 0)
+            {
+                LoadMyStock();
+            }
         }
 
         /// <summary>
@@ -252,6 +261,7 @@ namespace LORVILIA.Code.view
         {
             // This makes the refresh loop end after its current sleep.
             isLive = false;
+            refreshThread = null;
             m_ListHome.ClearSelected();
             listBox.ClearSelected();
         }

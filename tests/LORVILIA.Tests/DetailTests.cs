@@ -111,6 +111,13 @@ namespace LORVILIA.Tests
                 phone.Tap("自选股删除");
                 Assert.Contains("请选择您要删除的自选股", phone.Messages);
 
+                // Cancelled, the marks and their icons are cleared.
+                phone.Tap("腾讯控股");
+                phone.Answer = MessageBoxResult.Cancel;
+                phone.Tap("自选股删除");
+                Assert.DoesNotContain("/Image/delinfo.png", PhoneDevice.Describe());
+                phone.Answer = MessageBoxResult.OK;
+
                 phone.Tap("腾讯控股");
                 phone.Tap("自选股删除");
                 Assert.True(PhoneDevice.WaitFor(() => !phone.Server.Watchlist(Config.TOKEN).Contains("00700"), 5000));

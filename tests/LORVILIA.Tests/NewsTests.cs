@@ -142,6 +142,11 @@ namespace LORVILIA.Tests
                 phone.Tap("港股");
                 phone.WaitForPage<InfoCentrePage>();
                 phone.WaitForScreen("#newsPivot selected 6");
+
+                // A stored column that no longer exists opens the first one.
+                PhoneDevice.Frame.Navigate(new Uri("/Code/view/info/InfoCentrePage.xaml?type=" + Config.INFO_COLUMN.newsColumn.Count, UriKind.Relative));
+                phone.WaitForScreen("#newsPivot selected 0");
+                phone.WaitForPage<InfoCentrePage>();
             }
 
             // All of it is kept across a restart.

@@ -104,6 +104,7 @@ namespace LORVILIA.Tests
                 PhoneDevice.Type((TextBox)PhoneDevice.Find("StockSearchText"), "不存在的股");
                 phone.Tap("查询");
                 Assert.True(PhoneDevice.WaitFor(() => phone.Messages.Contains("所查询股票代码不存在"), 5000));
+                Assert.DoesNotContain("600036.sh", PhoneDevice.Describe());
             }
         }
 

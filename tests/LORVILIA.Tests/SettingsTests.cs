@@ -98,6 +98,47 @@ namespace LORVILIA.Tests
         }
 
         [Fact]
+        public void APageShownAgainRefreshesWithOneLoop()
+        {
+            using (Phone phone = new Phone())
+            {
+                phone.WaitForPage<HomePage>();
+                UserConfig.WriteRefresh(2);
+                phone.Start();
+                phone.WaitForPage<HomePage>();
+                // Each page: the request its refresh loop sends, and how long it is away.
+                string[][] pages =
+                {
+                    new[] { "", "F_WP_DataListPage?type=mystocks", "3000" },
+                    new[] { "/Code/view/stock/StockListPage.xaml?type=1", "F_WP_DataListPage?type=dapan", "0" },
+                    new[] { "/Code/view/market/MarketPage.xaml?type=0", "F_WP_SortStockDataListPage", "0" },
+                    new[] { "/Code/view/stock/StockDetailPage.xaml?id=600000.sh", "F_WP_NewPriceDataPage", "0" },
+                };
+                foreach (string[] page in pages)
+                {
+                    object shown = PhoneDevice.Page;
+                    if (page[0] != "")
+                    {
+                        PhoneDevice.Frame.Navigate(new Uri(page[0], UriKind.Relative));
+                        Assert.True(PhoneDevice.WaitFor(() => PhoneDevice.Page != shown, 5000));
+                        shown = PhoneDevice.Page;
+                        PhoneDevice.Wait(500);
+                    }
+                    PhoneDevice.Frame.Navigate(new Uri("/Code/view/config/SettingPage.xaml?type=0", UriKind.Relative));
+                    phone.WaitForPage<SettingPage>();
+                    PhoneDevice.Wait(int.Parse(page[2]));
+                    PhoneDevice.Back();
+                    Assert.True(PhoneDevice.WaitFor(() => PhoneDevice.Page == shown, 5000));
+                    // Past the loads of the page being shown again, one loop sends two in four seconds.
+                    PhoneDevice.Wait(1000);
+                    int sent = phone.Server.Requests.Count(r => r.StartsWith(page[1]));
+                    PhoneDevice.Wait(4000);
+                    Assert.InRange(phone.Server.Requests.Count(r => r.StartsWith(page[1])) - sent, 1, 3);
+                }
+            }
+        }
+
+        [Fact]
         public void TheCustomerServiceAndAboutRowsShowTheirPopups()
         {
             using (Phone phone = new Phone())

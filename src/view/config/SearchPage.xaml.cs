@@ -101,10 +101,11 @@ namespace LORVILIA.Code.view.config
                 Deployment.Current.Dispatcher.BeginInvoke(delegate
                 {
                     // Results are appended inside the dispatcher call, so the shared list is
-                    // changed only on the UI thread where it is bound.
-                    for (int i = 0; i < searchStockObj.stockList.Count(); i++)
+                    // changed only on the UI thread where it is bound; each call appends its own
+                    // reply.
+                    for (int i = 0; i < searchStock.stockList.Count(); i++)
                     {
-                        sumSearchStockObj.stockList.Add(searchStockObj.stockList[i]);
+                        sumSearchStockObj.stockList.Add(searchStock.stockList[i]);
                     }
                     models.SetSearchStockData(sumSearchStockObj);
                     m_ReviewList = models.GetReviewList();
@@ -123,8 +124,9 @@ namespace LORVILIA.Code.view.config
             }
             m_StrSearchList.Clear();
             // A new search drops earlier pages so appended results don't mix with a previous
-            // query.
+            // query, and takes them off the list.
             sumSearchStockObj.stockList.Clear();
+            StockSearchList.DataContext = null;
             searchStockServer.Run(StockSearchText.Text, "0");
         }
 

@@ -55,9 +55,9 @@ namespace LORVILIA.Code.view.info
             // Only an empty box is refused; whitespace-only text is sent.
             if(idea!="")
             {
-                // The text is appended to the query string as it is, so characters such as & or #
-                // in it change how the next page reads it.
-                this.NavigationService.Navigate(new Uri("/Code/view/info/IdeaOkPage.xaml?YJ=" + idea, UriKind.Relative));
+                // The text is escaped, so characters such as & or # in it reach the next page as
+                // they are.
+                this.NavigationService.Navigate(new Uri("/Code/view/info/IdeaOkPage.xaml?YJ=" + Uri.EscapeDataString(idea), UriKind.Relative));
             }
             else
             {

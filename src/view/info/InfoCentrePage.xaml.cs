@@ -209,13 +209,12 @@ namespace LORVILIA.Code.view.info
             if (this.NavigationContext.QueryString.ContainsKey("type"))
             {
                 index = int.Parse(this.NavigationContext.QueryString["type"]);
-                newsPivot.SelectedIndex = index;
-                // The range check runs after SelectedIndex is assigned, so it only clamps the
-                // stored index, not the pivot selection.
+                // A column that no longer exists opens the first one.
                 if (index > Config.INFO_COLUMN.newsColumn.Count - 1 || index < 0)
                 {
                     index = 0;
                 }
+                newsPivot.SelectedIndex = index;
             }
 
             if (listBox != null)

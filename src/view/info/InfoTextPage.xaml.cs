@@ -250,7 +250,7 @@ namespace LORVILIA.Code.view.info
 
         private void LoadPrePage()
         {
-            if (m_info != null && m_info.nextFlag == 1)
+            if (m_info != null && m_info.preFlag == 1)
             {
                 newsInfoServer = new NewsInfoServer(m_info.preAd, new NewsInfoServer.BackFun(SetInfoTextData));
             }

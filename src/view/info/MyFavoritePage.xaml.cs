@@ -46,13 +46,15 @@ namespace LORVILIA.Code.view.info
                     if (favoriteList[i] != null && !favoriteList[i].Equals(""))
                     {
                         // Saved favourites are stored as title&datetime&id&type. Fewer than four
-                        // parts throws, and a title containing an ampersand shifts the fields.
+                        // parts throws; the last three are counted from the end, so a title
+                        // containing an ampersand stays whole.
                         String[] tmp = favoriteList[i].Split('&');
+                        int n = tmp.Length;
                         Infomation info = new Infomation();
-                        info.title = tmp[0];
-                        info.datetime = tmp[1];
-                        info.id = tmp[2];
-                        info.type = tmp[3];
+                        info.title = String.Join("&", tmp, 0, n - 3);
+                        info.datetime = tmp[n - 3];
+                        info.id = tmp[n - 2];
+                        info.type = tmp[n - 1];
                         infoList.Add(info);
                     }
                 }

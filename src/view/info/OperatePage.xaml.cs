@@ -225,9 +225,9 @@ namespace LORVILIA.Code.view.info
                                 adResult = operateList[11].opChild[index - 17].url;
                                 titleResult = operateList[11].opChild[index - 17].title;
                             }
-                            // Title and url are put into the query string unescaped, so an & or =
-                            // in either would split them differently on the text page.
-                            NavigationService.Navigate(new Uri("/Code/view/info/TextPage.xaml?" + "Title=" + titleResult + "&" + "Ad=" + adResult, UriKind.Relative));
+                            // Title and url are escaped, so an & or = in either reaches the text
+                            // page as it is.
+                            NavigationService.Navigate(new Uri("/Code/view/info/TextPage.xaml?" + "Title=" + Uri.EscapeDataString(titleResult) + "&" + "Ad=" + Uri.EscapeDataString(adResult), UriKind.Relative));
                             break;
                     }
                 }

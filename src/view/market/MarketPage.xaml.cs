@@ -42,6 +42,10 @@ namespace LORVILIA.Code.view.market
         private int[] sortNameList = { 3, 2, 4 };
         private int[] sortNameValueList = { 1, 7, 8 };
         private bool isLive = false;
+        /// <summary>
+        /// The refresh thread; only the thread held here keeps polling, and unload clears it.
+        /// </summary>
+        private Thread refreshThread;
         private int index;
         private SortStockListServer sortStockListServer;
         //模块查询标记 0 默认；1查询改变的行情
@@ -61,10 +65,11 @@ namespace LORVILIA.Code.view.market
 
             sortStockListServer = new SortStockListServer(new SortStockListServer.BackFun(BackMyStockData));
             // When auto-refresh is on, a background thread polls instead of running one request;
-            // it stops only once isLive goes false on unload.
+            // it stops once unload clears isLive and refreshThread.
             if (UserConfig.AUTO_REFRESH > 0)
             {
-                new Thread(new ThreadStart(GetDataThread)).Start();
+                refreshThread = new Thread(new ThreadStart(GetDataThread));
+                refreshThread.Start();
                 return;
             }
             
@@ -75,16 +80,16 @@ namespace LORVILIA.Code.view.market
             // Polls every AUTO_REFRESH seconds until the page unloads. Each result comes back
             // through BackMyStockData, which marshals to the UI thread. Exceptions are swallowed
             // so one failed poll does not end the loop.
-            while (isLive)
+            while (isLive && refreshThread == Thread.CurrentThread)
             {
                 try
                 {
                     sortStockListServer.Run(typeValue[index], sort, flag, pg, pageNum);
-                    Thread.Sleep(UserConfig.AUTO_REFRESH * 1000);
                 }
                 catch
                 {
                 }
+                Thread.Sleep(UserConfig.AUTO_REFRESH * 1000);
             }
         }
         /// <summary>
@@ -202,6 +207,7 @@ namespace LORVILIA.Code.view.market
         private void PhoneApplicationPage_Unloaded(object sender, RoutedEventArgs e)
         {
             isLive = false;
+            refreshThread = null;
         }
         /// <summary>
         /// 展示市场类型查询界面

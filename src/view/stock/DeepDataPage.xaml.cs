@@ -88,12 +88,15 @@ namespace LORVILIA.Code.view.stock
         {
             if (this.DeepDataList.SelectedItem != null)
             {
-                // Clears the highlight of the previously chosen row before marking the new one
-                // purple.
+                // Clears the highlight of the previously chosen row, when it still has a container,
+                // before marking the new one purple.
                 if(m_Index != -1)
                 {
                     ListBoxItem lastItem = this.DeepDataList.ItemContainerGenerator.ContainerFromIndex(this.m_Index) as ListBoxItem;
-                    lastItem.Background = null;
+                    if (lastItem != null)
+                    {
+                        lastItem.Background = null;
+                    }
                 }
                 ListBoxItem item = this.DeepDataList.ItemContainerGenerator.ContainerFromItem(this.DeepDataList.SelectedItem) as ListBoxItem;
                 item.Background = new SolidColorBrush(Colors.Purple);

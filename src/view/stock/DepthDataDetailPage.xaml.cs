@@ -23,6 +23,7 @@ namespace LORVILIA.Code.view.stock
         private MyStockInfoServer myStockInfoServer;
 
         private bool isLive;                                                //页面开关标记
+        private Thread refreshThread;                                       //刷新线程, cleared on unload
 
         private Grid itemGrid;
         private String type = "";                                           //数据类型
@@ -98,7 +99,8 @@ namespace LORVILIA.Code.view.stock
             // refresh is on.
             if (UserConfig.AUTO_REFRESH > 0)
             {
-                new Thread(GetDataThread).Start();
+                refreshThread = new Thread(GetDataThread);
+                refreshThread.Start();
             }
             else
             {
@@ -117,14 +119,14 @@ namespace LORVILIA.Code.view.stock
         /// </summary>
         public void GetDataThread()
         {
-            while (isLive)
+            while (isLive && refreshThread == Thread.CurrentThread)
             {
                 try
                 {
                     myStockInfoServer.Run(type);
-                    Thread.Sleep(UserConfig.AUTO_REFRESH * 1000);
                 }
                 catch { }
+                Thread.Sleep(UserConfig.AUTO_REFRESH * 1000);
             }
         }
 
@@ -173,6 +175,7 @@ namespace LORVILIA.Code.view.stock
         {
             // Ends the polling loop at its next pass.
             isLive = false;
+            refreshThread = null;
         }
     }
 }

@@ -206,6 +206,10 @@ namespace LORVILIA.Code.view.stock
             //先把上次填充的数据清除
             ContentPanel.Children.Clear();
 
+            ContentPanel.RowDefinitions.Clear();
+
+            ContentPanel.ColumnDefinitions.Clear();
+
             //这个grid是标题的grid
             Grid tempGrid = new Grid();
 
@@ -386,7 +390,8 @@ namespace LORVILIA.Code.view.stock
         public void EditStockBtn_Click(Object sender,EventArgs e)
         {
             DelMyStock();
-            // DelMyStock resets every mark it collects, so cancelling also clears the marks.
+            // DelMyStock resets every mark it collects and its icon, so cancelling also clears the
+            // marks.
             if (strNodeList.Count() > 0)
             {
 
@@ -428,6 +433,8 @@ namespace LORVILIA.Code.view.stock
                     strNodeList.Add(temp);
 
                     editStock[i].isDelFlag = false;
+
+                    editStock[i].image.Source = new BitmapImage(new Uri("/Image/delMyStock.png", UriKind.Relative));
                 }
             }
             

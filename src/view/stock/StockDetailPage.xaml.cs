@@ -25,6 +25,7 @@ namespace LORVILIA.Code.view.stock
         /// </summary>
         private string stockID; //股票id
         private bool isLive; //是否显示
+        private Thread refreshThread; //刷新线程, cleared on unload
         private int indexTab; //当前标签索引
 
         private Menu menu; //下方菜单
@@ -283,11 +284,12 @@ namespace LORVILIA.Code.view.stock
         }
 
         /// <summary>
-        /// Ends the auto-refresh loop in GetDataThread, which checks this flag before every pass.
+        /// Ends the auto-refresh loop in GetDataThread, which checks these before every pass.
         /// </summary>
         private void PhoneApplicationPage_Unloaded(object sender, RoutedEventArgs e)
         {
             this.isLive = false;
+            this.refreshThread = null;
         }
 
         void PageInterface.StartNetLink()
@@ -344,24 +346,24 @@ namespace LORVILIA.Code.view.stock
                 RefreshObj();
                 return;
             }
-            Thread thread = new Thread(new ThreadStart(GetDataThread));
-            thread.Start();
+            refreshThread = new Thread(new ThreadStart(GetDataThread));
+            refreshThread.Start();
         }
 
         /// <summary>
         /// Runs until the page unloads. The sleep is in seconds, for example 5 gives a 5000 ms
-        /// wait. Any exception, including one from the sleep, is swallowed so the loop keeps going.
+        /// wait. Any exception from a refresh is swallowed so the loop keeps going.
         /// </summary>
         private void GetDataThread()
         {
-            while (isLive)
+            while (isLive && refreshThread == Thread.CurrentThread)
             {
                 try
                 {
                     RefreshObj();
-                    Thread.Sleep(UserConfig.AUTO_REFRESH * 1000);
                 }
                 catch { }
+                Thread.Sleep(UserConfig.AUTO_REFRESH * 1000);
             }
         }
 

@@ -14,6 +14,7 @@ namespace LORVILIA.Code.view.stock
 		private LORVILIA.Code.controls.manageCtrl.Ctrl_StockList m_StockList = new LORVILIA.Code.controls.manageCtrl.Ctrl_StockList();
 		
 		private bool isLive = false;	//当前界面标志
+		private System.Threading.Thread TrdGetViewData;	//刷新线程, cleared on unload
 		private int type = 0;
 		public StockListPage()
 		{
@@ -33,7 +34,7 @@ namespace LORVILIA.Code.view.stock
 			// is fetched once here and only the refresh button fetches again.
 			if (LORVILIA.Code.config.UserConfig.AUTO_REFRESH > 0)
 			{
-				System.Threading.Thread TrdGetViewData = new System.Threading.Thread(new System.Threading.ThreadStart(GetDataThread));
+				TrdGetViewData = new System.Threading.Thread(new System.Threading.ThreadStart(GetDataThread));
 				TrdGetViewData.Start();
 			}
 			else
@@ -46,20 +47,19 @@ namespace LORVILIA.Code.view.stock
 		/// </summary>
 		public void GetDataThread()
 		{
-			// Loops only while the page is live; Unloaded clears isLive, so the thread exits after
-			// its current sleep, not at once.
-			while (isLive) // for get mystockarray
+			// Loops only while the page is live and this is its refresh thread; Unloaded clears
+			// both, so the thread exits after its current sleep, not at once.
+			while (isLive && TrdGetViewData == System.Threading.Thread.CurrentThread) // for get mystockarray
 			{
 				try
 				{
 					myStockInfoServer.Run(this.type);
-					// Auto-refresh interval is in seconds, so an AUTO_REFRESH of 5 sleeps 5000 ms
-					// between fetches. The sleep is inside the try, so a failed Run skips it and
-					// retries at once.
-					System.Threading.Thread.Sleep(LORVILIA.Code.config.UserConfig.AUTO_REFRESH * 1000);
 				}
 				catch (System.Exception)
 				{ }
+				// Auto-refresh interval is in seconds, so an AUTO_REFRESH of 5 sleeps 5000 ms
+				// between fetches, after a failed Run as well.
+				System.Threading.Thread.Sleep(LORVILIA.Code.config.UserConfig.AUTO_REFRESH * 1000);
 			}
 			
 		}
@@ -75,11 +75,11 @@ namespace LORVILIA.Code.view.stock
 			{
 				LORVILIA.Code.config.Config.MYSTOCKARRAY = stockArray;
 			}
-			// A null titleList means an empty result: the previous grid stays on screen and
-			// nothing is redrawn.
+			// A null titleList means an empty result: the previous grid is taken off the screen.
 			if (stockArray.titleList == null)
 			{
 				//There is no stock now!
+				this.Dispatcher.BeginInvoke(delegate() { ContentPanel.Children.Clear(); });
 				return;
 			}
 			// The callback may arrive on the refresh thread or a network thread, so UI changes are
@@ -135,6 +135,7 @@ namespace LORVILIA.Code.view.stock
 		private void PhoneApplicationPage_Unloaded(object sender, System.Windows.RoutedEventArgs e)
 		{
 			isLive = false;
+			TrdGetViewData = null;
 		}
 
 		private void ShowTypePage(int type)

@@ -42,7 +42,8 @@ namespace Microsoft.Phone.Controls
 
     /// <summary>
     /// The root frame: Navigate finds the XAML resource of the URI's path (without case), creates
-    /// its x:Class, fills the query string and shows the page; GoBack returns to the page before.
+    /// its x:Class, fills the query string (its values URL-decoded, as on the phone) and shows the
+    /// page; GoBack returns to the page before.
     /// </summary>
     public class PhoneApplicationFrame : ContentControl
     {
@@ -100,7 +101,7 @@ namespace Microsoft.Phone.Controls
                 if (part.Length == 0) continue;
                 int eq = part.IndexOf('=');
                 string key = eq < 0 ? part : part.Substring(0, eq);
-                page.NavigationContext.QueryString[key] = eq < 0 ? "" : part.Substring(eq + 1);
+                page.NavigationContext.QueryString[key] = eq < 0 ? "" : System.Net.WebUtility.UrlDecode(part.Substring(eq + 1));
             }
             PhoneApplicationPage old = Content as PhoneApplicationPage;
             if (old != null) backStack.Push(old);
