@@ -308,13 +308,12 @@ namespace LORVILIA.Code.controls.homeCtrl
             }
             for (int i = 0; i < m_ListTextBlock.Count; i++)
             {
-                if (listText[i].ActualWidth > m_ColWidth[0])
+                if (listText[i].ActualWidth + m_Width > m_ColWidth[0])
                 {
-                    // The padded width is stored, so a later row has to be wider than the padded
-                    // value to take over.
+                    // The padded width is stored, so each row is compared with its padding.
                     m_ColWidth[0] = listText[i].ActualWidth + m_Width; 
                 }
-                if (listText1[i].ActualWidth > m_ColWidth[1])
+                if (listText1[i].ActualWidth + m_Width > m_ColWidth[1])
                 {
                     m_ColWidth[1] = listText1[i].ActualWidth + m_Width;
                 }

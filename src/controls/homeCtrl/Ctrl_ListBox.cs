@@ -177,7 +177,7 @@ namespace LORVILIA.Code.controls.homeCtrl
 
                     else if (editFlag == 4)
                     {
-                        uri = "/Code/view/info/InfoListPage.xaml?key=" + m_InfoListObj.infoList[i].title;
+                        uri = "/Code/view/info/InfoListPage.xaml?key=" + Uri.EscapeDataString(m_InfoListObj.infoList[i].title);
 
                     }//直接请求，根据链接跳转，直接跳转
                     else if (editFlag == 2)

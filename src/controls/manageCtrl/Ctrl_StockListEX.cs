@@ -247,7 +247,7 @@ namespace LORVILIA.Code.controls.manageCtrl
 
         /// <summary>
         /// A repeated tap on the same column flips the direction, and a new column starts
-        /// ascending. Taps on columns not in sortNameList change sortFlag but send no message.
+        /// ascending. Taps on columns not in sortNameList leave sortFlag and send no message.
         /// </summary>
         private void SortForBtn(int i)
         {
@@ -255,7 +255,7 @@ namespace LORVILIA.Code.controls.manageCtrl
             {
                 sortFlag = !sortFlag;
             }
-            else
+            else if (Array.IndexOf(sortNameList, i) >= 0)
             {
                 sortFlag = true;
             }

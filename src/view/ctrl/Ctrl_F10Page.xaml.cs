@@ -56,10 +56,11 @@ namespace LORVILIA.Code.view.ctrl
             if (this.F10DataList.SelectedItem != null)
             {
                 // Clears the highlight of the previous pick; the container can be null if that
-                // item was virtualised away.
-                if (this.m_Index != -1)
+                // item was virtualised away, and then there is nothing to clear.
+                ListBoxItem lastItem = this.F10DataList.ItemContainerGenerator.ContainerFromIndex(m_Index) as ListBoxItem;
+                if (this.m_Index != -1 && lastItem != null)
                 {
-                    (this.F10DataList.ItemContainerGenerator.ContainerFromIndex(m_Index) as ListBoxItem).Background = null;
+                    lastItem.Background = null;
                 }
                 (this.F10DataList.ItemContainerGenerator.ContainerFromItem(this.F10DataList.SelectedItem) as ListBoxItem).Background = new SolidColorBrush(Colors.Purple);
                 // The selected index doubles as the index into infoList, so list order must match

@@ -165,8 +165,9 @@ namespace LORVILIA.Code.view.ctrl
                                 break;
                             case "涨幅":
                                 // Positive and zero changes get an explicit "+" sign, for example
-                                // 1.25 becomes "+1.25%". A non-numeric value throws here.
-                                if (Convert.ToDouble(obj.value) >= 0)
+                                // 1.25 becomes "+1.25%". A placeholder such as "--" gets no sign.
+                                double percent;
+                                if (double.TryParse(obj.value, out percent) && percent >= 0)
                                 {
                                     XiangxiZhangfu.Text = "+" + obj.value+"%";
                                 }

@@ -73,8 +73,10 @@ namespace LORVILIA.Code.view.ctrl
                             curPriceTextBlock.Text = sdp.value;
                             break;
                         case "涨幅":
-                            // Zero and gains get an explicit sign: "1.5" shows as "+1.5%".
-                            if (Convert.ToDouble(sdp.value) >= 0)
+                            // Zero and gains get an explicit sign: "1.5" shows as "+1.5%". A
+                            // placeholder such as "--" gets none.
+                            double percent;
+                            if (double.TryParse(sdp.value, out percent) && percent >= 0)
                             {
                                 increasePerText.Text =  "+"+ sdp.value + "%";
                             }

@@ -1275,7 +1275,7 @@ namespace LORVILIA.Code.view.ctrl
             }
 
             this.klineHorizontalYB.X1 = 0;
-            this.klineHorizontalYB.X2 = 480;
+            this.klineHorizontalYB.X2 = kline_Width;
             this.klineHorizontalYB.Y1 = this.klineHorizontalYB.Y2 = kline_Height * (scalesArray[4] - double.Parse(dayDatas[index].closePrice.name)) / (scalesArray[4] - scalesArray[0]);
             this.klineHorizontalYB.Stroke = new SolidColorBrush(Colors.White);
 
