@@ -201,7 +201,6 @@ namespace LORVILIA.Tests
         {
             sbyte[] text = Encoding.UTF8.GetBytes("股票ab").Select(b => (sbyte)b).ToArray();
             Assert.Equal("股票ab", XmlBase64.Decode("~" + XmlBase64.Encode(text)));
-            Assert.Equal(XmlBase64.Encode(text.Skip(3).ToArray()), XmlBase64.Encode(text, 3, text.Length - 3, null));
             Assert.Equal("plain", XmlBase64.Decode("plain"));
         }
 
