@@ -57,10 +57,13 @@ namespace LORVILIA.Code.view.ctrl
             {
                 // Clears the highlight of the previous pick; the container can be null if that
                 // item was virtualised away, and then there is nothing to clear.
-                ListBoxItem lastItem = this.F10DataList.ItemContainerGenerator.ContainerFromIndex(m_Index) as ListBoxItem;
-                if (this.m_Index != -1 && lastItem != null)
+                if (this.m_Index != -1)
                 {
-                    lastItem.Background = null;
+                    ListBoxItem lastItem = this.F10DataList.ItemContainerGenerator.ContainerFromIndex(m_Index) as ListBoxItem;
+                    if (lastItem != null)
+                    {
+                        lastItem.Background = null;
+                    }
                 }
                 (this.F10DataList.ItemContainerGenerator.ContainerFromItem(this.F10DataList.SelectedItem) as ListBoxItem).Background = new SolidColorBrush(Colors.Purple);
                 // The selected index doubles as the index into infoList, so list order must match
